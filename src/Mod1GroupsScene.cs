@@ -1,0 +1,44 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class Mod1GroupsScene : MonoBehaviour
+{
+    public void Start()
+    {
+        Settings.instance.sendAnalyticsScreen("Groups");
+        StartCoroutine(Settings.instance.StartParticles());
+
+        
+    }
+
+    public void Awake()
+    {
+        ThemeManager.instance.ApplyActiveTheme();  
+        GameObject.Find("Canvas/CenterGroup/StatsGroup/levelPercentage").GetComponent<Text>().text = "%"+((float)LevelsManager.getFinishedLevel(LevelsManager.selectedLevelMode)/(float)LevelsManager.getModLevelCount(LevelsManager.selectedLevelMode)*100).ToString("F0");
+        GameObject.Find("Canvas/CenterGroup/StatsGroup/levelText").GetComponent<Text>().text = Lang.instance.getKey("mods_mod" + LevelsManager.selectedLevelMode);
+		GameObject.Find("Canvas/CenterGroup/Texts/groupsText").GetComponent<Text>().text = Lang.instance.getKey("mods_mod" + LevelsManager.selectedLevelMode);
+        GameObject.Find("Canvas/CenterGroup/Groups/Mod1_Easy").GetComponent<GroupController>().updateTexts();
+        GameObject.Find("Canvas/CenterGroup/Groups/Mod1_Medium").GetComponent<GroupController>().updateTexts();
+        GameObject.Find("Canvas/CenterGroup/Groups/Mod1_Hard").GetComponent<GroupController>().updateTexts();
+        GameObject.Find("Canvas/CenterGroup/Groups/Mod1_Iced").GetComponent<GroupController>().updateTexts();
+        GameObject.Find("Canvas/CenterGroup/Groups/Mod2_Easy").GetComponent<GroupController>().updateTexts();
+        GameObject.Find("Canvas/CenterGroup/Groups/Mod3_Easy").GetComponent<GroupController>().updateTexts();
+        GameObject.Find("Canvas/CenterGroup/Groups/Mod1_Easy/Text").GetComponent<Text>().text = Lang.instance.getKey("mods_easy");
+        GameObject.Find("Canvas/CenterGroup/Groups/Mod1_Medium/Text").GetComponent<Text>().text = Lang.instance.getKey("mods_medium");
+        GameObject.Find("Canvas/CenterGroup/Groups/Mod1_Hard/Text").GetComponent<Text>().text = Lang.instance.getKey("mods_hard");
+        GameObject.Find("Canvas/CenterGroup/Groups/Mod1_Iced/Text").GetComponent<Text>().text = Lang.instance.getKey("mods_iced");
+        GameObject.Find("Canvas/CenterGroup/Groups/Mod2_Easy/Text").GetComponent<Text>().text = Lang.instance.getKey("mods_mod2");
+        GameObject.Find("Canvas/CenterGroup/Groups/Mod3_Easy/Text").GetComponent<Text>().text = Lang.instance.getKey("mods_mod3");
+       
+        updateGoldText();
+        
+		AdSystem.instance.hideBanner();
+    }
+
+	public void updateGoldText() {
+		GameObject go = GameObject.Find("Canvas/CenterGroup/Texts/goldCount");
+		if (go != null) {
+			go.GetComponent<Text>().text = GoldManager.count().ToString();
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class NotificationPromt : MonoBehaviour
+{
+    public void ClickedYes()
+    {
+        OneSignal.RegisterForPushNotifications();
+    }
+
+    public void ClickedNo()
+    {
+        
+    }
+}
