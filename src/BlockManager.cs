@@ -39,7 +39,7 @@ public class BlockManager : MonoBehaviour
         x = Mathf.RoundToInt(posX / BoardManager.blockSize);
         y = Mathf.RoundToInt(posY / BoardManager.blockSize);
 
-        if (Settings.gameMode == GameModes.Infinity)
+        if (Settings.gameMode == GameModes.Endless)
         {
             // While the game is busy, a tap only plays the disabled sound and is never forwarded.
             // The same guard repeats in every mode branch below. A mode not listed here ignores

@@ -115,7 +115,7 @@ public class BonusFifteenBoardManager : BoardManager
     {
         // The active boost is handled before the busy check, so a boost tap never plays the
         // disabled sound and never sets the busy flag here.
-        if (Boost.activeBoost != BoostType.Disable) {
+        if (Boost.activeBoost != BoostType.None) {
             boostClicked(x, y);
             yield break;
         }

@@ -208,7 +208,7 @@ public class BonusFifteenLevelBoardManager : BoardManager {
             yield break;
         }
         //if boost is active
-        if (Boost.activeBoost != BoostType.Passive)
+        if (Boost.activeBoost != BoostType.None)
         {
             boostClicked(x,y);
             yield break;

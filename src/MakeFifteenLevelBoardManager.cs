@@ -195,7 +195,7 @@ public class MakeFifteenLevelBoardManager : BoardManager
         // are never shown on the new type.
         removeConnection(x, y);
 
-        blockManager.setNumber(nextType, removeOtherBlocks:false);
+        blockManager.setNumber(nextType, false);
 
         DeleteBlocks(coordinats, x, y, 0.25f);
 

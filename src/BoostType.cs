@@ -1,0 +1,8 @@
+// Boosts bought with gold; None means no boost is selected.
+public enum BoostType
+{
+	None,
+	Move,
+	Magnet,
+	Thunderstorm
+}

@@ -1,0 +1,2 @@
+// Runs when a rewarded video was watched to the end.
+public delegate void RewardedCallback();

@@ -1,0 +1,2 @@
+// Runs when a rewarded video is closed.
+public delegate void RewardedCloseCallback();
