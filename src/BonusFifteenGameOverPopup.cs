@@ -66,7 +66,7 @@ public class BonusFifteenGameOverPopup : MonoBehaviour {
 	public void shareImage()
 	{		
 		//allow custom size screenshot with initial parameters called padding and level
-		string levelText = PlayerPrefs.GetString("Game.boardTextForEndless");
+		string levelText = PlayerPrefs.GetString("Game.boardTextForBonusFifteen");
 		//call screenshot service and after screenshot completed it's return this code block
 
 		Api.instance.getShareImage(levelText,BonusFifteenManager.instance.score,texture =>

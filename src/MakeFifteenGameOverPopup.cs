@@ -56,9 +56,7 @@ public class MakeFifteenGameOverPopup : MonoBehaviour {
 	}
 
 	public void shareImage () {
-		// Share text comes from the Endless board key, not from the MakeFifteen key that
-		// createBoardImage reads.
-		string boardText = PlayerPrefs.GetString ("Game.boardTextForEndless");
+		string boardText = PlayerPrefs.GetString ("Game.boardTextForMakeFifteen");
 		Api.instance.getShareImage(boardText, MakeFifteenManager.instance.score, (Texture2D texture) => {
 			byte[] bytes = texture.EncodeToPNG();
 			System.IO.File.WriteAllBytes(Application.persistentDataPath+"/"+ fileName, bytes);

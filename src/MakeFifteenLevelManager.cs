@@ -645,7 +645,7 @@ public class MakeFifteenLevelManager : MonoBehaviour
 		StartCoroutine(Settings.instance.incrementText(scoreTM, oldScore, score, 0));
 		StartCoroutine(Settings.instance.incrementText(bestScoreTM, oldBestScore, bestScore, 0));
 
-		PlayerPrefs.SetInt("Game.bestScoreMakeFifteen", bestScore);
+		PlayerPrefs.SetInt("Game.bestScoreMakeFifteenLevel", bestScore);
 	}
 
 	public bool checkInterstitialStatus()

@@ -1,3 +1,7 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -9,12 +13,45 @@ public abstract class GameTest
 	protected GameTest()
 	{
 		Engine.Reset();
-		Random.InitState(7);
+		UnityEngine.Random.InitState(7);
 		Settings.columns = 6;
 		Settings.rows = 6;
 		Settings.minimumConnectionCount = 3;
 		Settings.isGameBusy = false;
 		LevelsManager.levels.Clear();
+		BonusFifteenLevelsManager.levels.Clear();
+		MakeFifteenLevelsManager.levels.Clear();
+		Settings.levelsLoaded = Settings.apiLoaded = false;
+		if (Service.url != null) Environment.SetEnvironmentVariable("GAME_API_URL", Service.url);
+	}
+
+	// The game as the host starts it, talking to the service stand-in: returns the first screen.
+	protected static string Boot(string prefsFile = null)
+	{
+		Service.Start();
+		return GameHost.Start(prefsFile);
+	}
+
+	// The game started again on the same phone: the PlayerPrefs file stays, everything else goes.
+	protected static string Restart(string prefsFile)
+	{
+		PlayerPrefs.filePath = null;
+		Engine.Reset();
+		LevelsManager.levels.Clear();
+		BonusFifteenLevelsManager.levels.Clear();
+		MakeFifteenLevelsManager.levels.Clear();
+		Settings.levelsLoaded = false;
+		return GameHost.Start(prefsFile);
+	}
+
+	// Runs host commands, one a line; fails on any exception a script threw meanwhile.
+	protected static string Run(string commands)
+	{
+		string output = "";
+		foreach (string line in commands.Trim().Split('\n'))
+			output += GameHost.Execute(line.Trim());
+		Assert.DoesNotContain("ERROR", output);
+		return output;
 	}
 
 	// A board manager on a scene object, with the "Board" holder its Awake looks for.
@@ -30,5 +67,28 @@ public abstract class GameTest
 			for (int c = 0; c < lines[r].Trim().Length; c++)
 				board.boardMatrix[c + 1, lines.Length - r] = lines[r].Trim()[c] - '0';
 		return board;
+	}
+}
+
+// The game's web-service stand-in, started once on a free port of 127.0.0.1; the game reaches it
+// through GAME_API_URL.
+public static class Service
+{
+	static GameServer.Server server;
+	public static string url;
+
+	public static void Start()
+	{
+		if (server != null) return;
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		string dir = AppContext.BaseDirectory;
+		while (!Directory.Exists(Path.Combine(dir, "stubs", "GameServer", "data"))) dir = Path.GetDirectoryName(dir);
+		server = new GameServer.Server(port, Path.Combine(dir, "stubs", "GameServer", "data"));
+		server.Start();
+		url = "http://127.0.0.1:" + port + "/api";
+		Environment.SetEnvironmentVariable("GAME_API_URL", url);
 	}
 }

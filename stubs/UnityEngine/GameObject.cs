@@ -102,6 +102,8 @@ namespace UnityEngine
 				if (g.tr.parent_ == null && !g.prefab) yield return g;
 		}
 
+		public T[] GetComponents<T>() { return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.OfType<T>(comps)); }
+
 		static GameObject Search(Transform t, string name)
 		{
 			if (t.name == name) return t.gameObject;

@@ -4,6 +4,12 @@ namespace UnityEngine.SceneManagement
 	public struct Scene
 	{
 		public string name { get; internal set; }
+
+		// The scene's own roots; with DontDestroyOnLoad ones the host sees every root.
+		public GameObject[] GetRootGameObjects(bool withKept = false)
+		{
+			return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(GameObject.Roots(), g => withKept || !g.keep));
+		}
 	}
 
 	public static class SceneManager
