@@ -190,6 +190,12 @@ public static class GameHost
 		foreach (Component c in Comps(g))
 		{
 			if (c is CanvasGroup cg && cg.alpha == 0) sb.Append(" (hidden)");
+			// A block's colour is its type; the cell is where a tap finds it.
+			if (c is BlockManager b)
+			{
+				Vector2 p = ((RectTransform)g.transform).anchoredPosition;
+				sb.Append(" [type " + b.type + " at " + Mathf.RoundToInt(p.x / BoardManager.blockSize) + "," + Mathf.RoundToInt(p.y / BoardManager.blockSize) + "]");
+			}
 			string t = c is Text x ? x.text : c is InputField f ? f.text : null;
 			if (t != null) sb.Append(": \"" + t.Replace("\n", "\\n") + "\"");
 		}

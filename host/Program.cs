@@ -6,6 +6,9 @@ static class Program
 {
 	static void Main(string[] args)
 	{
+		// The game talks to the service stand-in on this machine unless GAME_API_URL or --api says otherwise.
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_API_URL")))
+			Environment.SetEnvironmentVariable("GAME_API_URL", "http://127.0.0.1:5080/api");
 		string prefs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "game-host", "prefs.txt"), script = null;
 		for (int i = 0; i + 1 < args.Length; i += 2)
 		{

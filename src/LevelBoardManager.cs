@@ -852,6 +852,7 @@ public class LevelBoardManager : BoardManager
 			} else {
 				Settings.instance.showInAppPopup (Lang.instance.getKey ("boost_no_enough_gold"));
 				LevelManager.instance.boost.SetPassiveAll();
+				Settings.isGameBusy = false;
 			}
 		} else if (activeBoost == BoostType.Magnet) {
 			if (GoldManager.count() >= LevelManager.instance.boost.getBoostGold(BoostType.Magnet)) {
@@ -863,6 +864,7 @@ public class LevelBoardManager : BoardManager
 			} else {
 				Settings.instance.showInAppPopup (Lang.instance.getKey ("boost_no_enough_gold"));
 				LevelManager.instance.boost.SetPassiveAll();
+				Settings.isGameBusy = false;
 			}
 		}
     }

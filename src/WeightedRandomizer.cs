@@ -4,23 +4,27 @@ using UnityEngine;
 // Picks block types for new blocks by their spawn weights.
 public static class WeightedRandomizer
 {
-	// Types 1-5 get 100 plus their percentage: 0 is the normal share, -100 never spawns.
 	public static Dictionary<int, int> weightCalculation(int t1, int t2, int t3, int t4, int t5)
 	{
-		return weights(100, t1, t2, t3, t4, t5);
+		return weights(t1, t2, t3, t4, t5);
 	}
 
-	// Types 1-12 take their value as the weight (2048, 1024, ...): 0 never spawns.
 	public static Dictionary<int, int> weightCalculationMore(int t1, int t2, int t3, int t4, int t5, int t6, int t7, int t8, int t9, int t10, int t11, int t12)
 	{
-		return weights(0, t1, t2, t3, t4, t5, t6, t7, t8, t9, t10, t11, t12);
+		return weights(t1, t2, t3, t4, t5, t6, t7, t8, t9, t10, t11, t12);
 	}
 
-	static Dictionary<int, int> weights(int baseWeight, params int[] values)
+	// Type i+1 gets values[i]. When no value is above 0 they are percentages (0 the normal share,
+	// -100 never spawns); otherwise they are the weights themselves (2048, 1024, ...; 0 never spawns).
+	static Dictionary<int, int> weights(params int[] values)
 	{
+		bool percentages = true;
+		foreach (int value in values) {
+			percentages &= value <= 0;
+		}
 		Dictionary<int, int> dict = new Dictionary<int, int>();
 		for (int i = 0; i < values.Length; i++) {
-			dict.Add(i + 1, Mathf.Max(0, baseWeight + values[i]));
+			dict.Add(i + 1, Mathf.Max(0, (percentages ? 100 : 0) + values[i]));
 		}
 		return dict;
 	}

@@ -72,6 +72,24 @@ public class BoardRulesTests : GameTest
 		}
 		Assert.True(fours > 0);
 		Settings.type4PercentageEndlessGame = -100;
+
+		// Make-fifteen weights halve from type 1 to 4, and type 5 (weight 0) never starts on the board.
+		Settings.gameMode = GameModes.MakeFifteen;
+		Settings.type1PercentageMakeFifteenGame = 2048;
+		Settings.type2PercentageMakeFifteenGame = 1024;
+		Settings.type3PercentageMakeFifteenGame = 512;
+		Settings.type4PercentageMakeFifteenGame = 256;
+		Settings.type5PercentageMakeFifteenGame = 0;
+		var counts = new int[6];
+		for (int round = 0; round < 20; round++)
+		{
+			board.fillMatrix();
+			for (int i = 1; i <= 6; i++)
+				for (int j = 1; j <= 6; j++)
+					counts[board.boardMatrix[i, j]]++;
+		}
+		Assert.Equal(0, counts[5]);
+		Assert.True(counts[1] > counts[2] && counts[2] > counts[3] && counts[3] > counts[4] && counts[4] > 0);
 	}
 
 	[Fact]

@@ -84,11 +84,11 @@ public static class Service
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
-		string dir = AppContext.BaseDirectory;
-		while (!Directory.Exists(Path.Combine(dir, "stubs", "GameServer", "data"))) dir = Path.GetDirectoryName(dir);
-		server = new GameServer.Server(port, Path.Combine(dir, "stubs", "GameServer", "data"));
+		server = new GameServer.Server(port, Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(SourceFile())), "stubs", "GameServer", "data"));
 		server.Start();
 		url = "http://127.0.0.1:" + port + "/api";
 		Environment.SetEnvironmentVariable("GAME_API_URL", url);
 	}
+
+	static string SourceFile([System.Runtime.CompilerServices.CallerFilePath] string path = null) { return path; }
 }

@@ -20,6 +20,6 @@ namespace UnityEngine.UI
 
 	public class InputField : MonoBehaviour
 	{
-		public string text = "";
+		public string text { get; set; } = "";
 	}
 }
