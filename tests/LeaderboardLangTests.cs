@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -14,15 +12,7 @@ public class LeaderboardLangTests : GameTest, IDisposable
 	public LeaderboardLangTests()
 	{
 		Service.Start();
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		string dir = AppContext.BaseDirectory;
-		while (!Directory.Exists(Path.Combine(dir, "stubs", "GameServer", "data"))) dir = Path.GetDirectoryName(dir);
-		server = new GameServer.Server(port, Path.Combine(dir, "stubs", "GameServer", "data"));
-		server.Start();
-		url = "http://127.0.0.1:" + port + "/api";
+		server = Service.New(out url);
 		Environment.SetEnvironmentVariable("GAME_API_URL", url);
 	}
 

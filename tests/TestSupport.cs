@@ -80,14 +80,21 @@ public static class Service
 	public static void Start()
 	{
 		if (server != null) return;
+		server = New(out url);
+		Environment.SetEnvironmentVariable("GAME_API_URL", url);
+	}
+
+	// A stand-in of its own on a free port, with no users or scores yet.
+	public static GameServer.Server New(out string address)
+	{
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
-		server = new GameServer.Server(port, Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(SourceFile())), "stubs", "GameServer", "data"));
-		server.Start();
-		url = "http://127.0.0.1:" + port + "/api";
-		Environment.SetEnvironmentVariable("GAME_API_URL", url);
+		GameServer.Server fresh = new GameServer.Server(port, Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(SourceFile())), "stubs", "GameServer", "data"));
+		fresh.Start();
+		address = "http://127.0.0.1:" + port + "/api";
+		return fresh;
 	}
 
 	static string SourceFile([System.Runtime.CompilerServices.CallerFilePath] string path = null) { return path; }
