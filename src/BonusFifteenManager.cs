@@ -289,7 +289,7 @@ public class BonusFifteenManager : MonoBehaviour {
 		// Clears the saved-interruption state so the next launch starts a fresh board instead of
 		// restoring this one.
 		PlayerPrefs.SetInt("Game.setupBoardFromStringForBonusFifteen",0);
-        PlayerPrefs.SetInt("Game.LastThunderstormGold",0);
+        PlayerPrefs.SetInt("Game.BonusFifteenLastThunderstormGold",0);
 		PlayerPrefs.SetInt("Game.bonusFifteen_score",0);// clear the score for check intrruption;	
 		// After 0.6 s the restore flag is written as 0 again.
 		StartCoroutine(setupBoardFromString(0,0.6f));

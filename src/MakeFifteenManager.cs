@@ -224,7 +224,7 @@ public class MakeFifteenManager : MonoBehaviour {
 			ShowGameOverPopup();
 		}
 		PlayerPrefs.SetInt ("Game.setupBoardFromStringForMakeFifteen",0);
-		PlayerPrefs.SetInt ("Game.LastThunderstormGold",0);
+		PlayerPrefs.SetInt ("Game.MakeFifteenLastThunderstormGold",0);
 		PlayerPrefs.SetInt ("Game.makeFifteen_score",0);
 		// The resume flag is written as 0 again after 0.6 s, which overrides any write made in
 		// between.

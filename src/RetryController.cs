@@ -60,7 +60,7 @@ public class RetryController : MonoBehaviour {
 			PlayerPrefs.SetInt("Game.setupBoardFromStringForBonusFifteen", 0);
 			
 			//Set Thunderstorm Gold to 0
-			PlayerPrefs.SetInt("Game.LastThunderstormGold", 0);
+			PlayerPrefs.SetInt("Game.BonusFifteenLastThunderstormGold", 0);
 
 			//Reset Score
 			PlayerPrefs.SetInt("Game.bonusFifteen_score", 0);
@@ -83,7 +83,7 @@ public class RetryController : MonoBehaviour {
 			PlayerPrefs.SetInt("Game.setupBoardFromStringForMakeFifteen", 0);
 			
 			//Set Thunderstorm Gold to 0
-			PlayerPrefs.SetInt("Game.LastThunderstormGold", 0);
+			PlayerPrefs.SetInt("Game.MakeFifteenLastThunderstormGold", 0);
 
 			//Reset Score
 			PlayerPrefs.SetInt("Game.makeFifteen_score", 0);

@@ -196,6 +196,7 @@ public class MakeFifteenTests : GameTest
 			2 3 4 5 1
 			3 4 5 1 2
 			4 5 1 2 3", 6, 15, 15);
+		PlayerPrefs.SetInt("Game.LastThunderstormGold", 45);
 		Run("tap 1 5\nwait 3");
 		string ask = Run("show Canvas/RewardedContinuePopup(Clone)");
 		Assert.Contains("ContinueWithStar\n      Text: \"15\"\n    ContinueWithRewarded\n", ask);
@@ -213,6 +214,9 @@ public class MakeFifteenTests : GameTest
 		Assert.Contains("Watch a video to get 6 gold", Run("show Canvas/RewardedVideoPopup(Clone)"));
 		string over = Run("click Canvas/RewardedVideoPopup(Clone) clickedNo\nwait 1\nshow Canvas/GameOverPopup(Clone)");
 		Assert.Contains("gold: \"6\"\n    score: \"7\"", over);
+		// The game over resets this mode's strike price and leaves the endless game's saved one.
+		Assert.Equal(0, PlayerPrefs.GetInt("Game.MakeFifteenLastThunderstormGold"));
+		Assert.Equal(45, PlayerPrefs.GetInt("Game.LastThunderstormGold"));
 	}
 
 	[Fact]
