@@ -13,9 +13,7 @@ public class BonusFifteenTests : GameTest
 	// Leaves a board (rows top first) as the game saves it, "x;y;number;type" joined by "|": the next game takes it back.
 	static void Save(string rows)
 	{
-		string[] l = rows.Split('\n');
-		PlayerPrefs.SetString("Game.boardTextForBonusFifteen", string.Join("|",
-			from x in Enumerable.Range(1, 6) from y in Enumerable.Range(1, 6) select x + ";" + y + ";" + l[6 - y][x - 1] + ";" + l[6 - y][x - 1]));
+		PlayerPrefs.SetString("Game.boardTextForBonusFifteen", SavedBoard(rows, t => t));
 		PlayerPrefs.SetInt("Game.setupBoardFromStringForBonusFifteen", 1);
 	}
 

@@ -19,15 +19,7 @@ public class ClassicTests : GameTest
 	// A saved board in the form the board writes: rows top first, every number 1 unless given as x, y, number.
 	static void Save(string[] rows, params int[] numbers)
 	{
-		var cells = new List<string>();
-		for (int x = 1; x <= 8; x++)
-			for (int y = 1; y <= 8; y++)
-			{
-				int n = 1;
-				for (int i = 0; i < numbers.Length; i += 3) if (numbers[i] == x && numbers[i + 1] == y) n = numbers[i + 2];
-				cells.Add(x + ";" + y + ";" + n + ";" + rows[8 - y][x - 1]);
-			}
-		PlayerPrefs.SetString("Game.boardTextForClasic", string.Join("|", cells));
+		PlayerPrefs.SetString("Game.boardTextForClasic", SavedBoard(string.Join("\n", rows), t => "1", numbers));
 		PlayerPrefs.SetInt("Game.setupBoardFromStringForClasic", 1);
 		PlayerPrefs.SetInt("Game.clasic_score", 0);
 	}

@@ -15,23 +15,8 @@ public class EndlessTests : GameTest
 	static EndlessBoardManager B { get { return EndlessManager.instance.boardScript; } }
 	static string Shown(int x, int y) { return B.getBlockObject(x, y).GetComponentInChildren<Text>().text; }
 
-	// A board as saveBoardState writes it, "x;y;number;type" joined by "|": rows top first, numbers 1 (50 for a 5)
-	// unless given as x, y, number triples.
-	static string Saved(string rows, params int[] xyn)
-	{
-		string[] r = rows.Split('\n');
-		var cells = new List<string>();
-		for (int x = 1; x <= 6; x++)
-			for (int y = 1; y <= 6; y++)
-			{
-				char t = r[6 - y][x - 1];
-				int n = t == '5' ? 50 : 1;
-				for (int i = 0; i < xyn.Length; i += 3)
-					if (xyn[i] == x && xyn[i + 1] == y) n = xyn[i + 2];
-				cells.Add(x + ";" + y + ";" + n + ";" + t);
-			}
-		return string.Join("|", cells);
-	}
+	// A saved board whose numbers are 1 (50 for a 5) unless given as x, y, number triples.
+	static string Saved(string rows, params int[] xyn) { return SavedBoard(rows, t => t == "5" ? "50" : "1", xyn); }
 
 	// From Home: the endless game opened on a saved board and score.
 	static void Open(string board, int score)

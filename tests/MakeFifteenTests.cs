@@ -34,15 +34,7 @@ public class MakeFifteenTests : GameTest
 	{
 		Boot();
 		Run("wait 6");
-		var cells = new List<string>();
-		string[] r = rows.Trim().Split('\n');
-		for (int x = 1; x <= 5; x++)
-			for (int y = 1; y <= 5; y++)
-			{
-				string t = r[5 - y].Split(' ', StringSplitOptions.RemoveEmptyEntries)[x - 1];
-				cells.Add(x + ";" + y + ";" + t + ";" + t);
-			}
-		PlayerPrefs.SetString("Game.boardTextForMakeFifteen", string.Join("|", cells));
+		PlayerPrefs.SetString("Game.boardTextForMakeFifteen", SavedBoard(rows, t => t));
 		PlayerPrefs.SetInt("Game.setupBoardFromStringForMakeFifteen", 1);
 		PlayerPrefs.SetInt("Game.makeFifteen_score", score);
 		PlayerPrefs.SetInt("Game.MakeFifteenLastThunderstormGold", price);

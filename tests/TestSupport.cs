@@ -54,6 +54,24 @@ public abstract class GameTest
 		return output;
 	}
 
+	// A board as the boards save it, "x;y;number;type" cells joined by "|". Rows are top first, their cells one
+	// character each or split by spaces; a cell's number is number(type) unless x, y, number triples say otherwise.
+	protected static string SavedBoard(string rows, Func<string, string> number, params int[] xyn)
+	{
+		string[][] r = Array.ConvertAll(rows.Trim().Split('\n'), row => row.Trim().Contains(' ')
+			? row.Split(' ', StringSplitOptions.RemoveEmptyEntries) : Array.ConvertAll(row.Trim().ToCharArray(), c => c.ToString()));
+		var cells = new System.Collections.Generic.List<string>();
+		for (int x = 1; x <= r[0].Length; x++)
+			for (int y = 1; y <= r.Length; y++)
+			{
+				string t = r[r.Length - y][x - 1], n = number(t);
+				for (int i = 0; i < xyn.Length; i += 3)
+					if (xyn[i] == x && xyn[i + 1] == y) n = xyn[i + 2].ToString();
+				cells.Add(x + ";" + y + ";" + n + ";" + t);
+			}
+		return string.Join("|", cells);
+	}
+
 	// A board manager on a scene object, with the "Board" holder its Awake looks for.
 	protected static T Board<T>(string rows) where T : BoardManager, new()
 	{
