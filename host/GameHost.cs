@@ -1,4 +1,5 @@
-// The host's commands: starts the game at Home and runs typed commands (scene, tap, click, key, wait, show, quit), returning what the screen shows.
+// The host's commands: starts the game at Home and runs typed commands (scene, tap, click, key, pause, resume, wait, show, quit), returning what the screen shows
+// and the ads and shares that the command brought on screen.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -6,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
+using AppodealAds.Unity.Api;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -14,7 +16,8 @@ public static class GameHost
 {
 	static Action next;
 	static bool hooked;
-	static int seen;
+	static int seen, adsSeen, appLovinSeen, sharesSeen;
+	static bool banner;
 
 	// Makes the persistent objects once, opens Home and runs its first frame; returns the first screen.
 	public static string Start(string prefsFile = null)
@@ -33,6 +36,10 @@ public static class GameHost
 			};
 		}
 		seen = Engine.errors.Count;
+		adsSeen = Appodeal.shown.Count;
+		appLovinSeen = AppLovin.shown.Count;
+		sharesSeen = NativeShare.files.Count;
+		banner = Appodeal.bannerVisible;
 		Scenes.Persistent();
 		SceneManager.LoadScene("Home");
 		Engine.Frame();
@@ -63,6 +70,11 @@ public static class GameHost
 					Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true));
 					Engine.Frame();
 					break;
+				case "pause":
+				case "resume":
+					// As Unity tells every script when the phone puts the app in the background and brings it back.
+					Deliver(() => Engine.SendToAll("OnApplicationPause", w[0] == "pause"));
+					break;
 				case "wait":
 					Engine.Run(float.Parse(w[1], CultureInfo.InvariantCulture));
 					break;
@@ -89,9 +101,13 @@ public static class GameHost
 		catch (Exception x)
 		{
 			o.Append(x is IndexOutOfRangeException || x is FormatException || x is ArgumentException || x is InvalidCastException || x is OverflowException
-				? "usage: scene NAME | tap X Y | click PATH METHOD [ARG] | key NAME | wait SECONDS | show [PATH] | quit\n"
+				? "usage: scene NAME | tap X Y | click PATH METHOD [ARG] | key NAME | pause | resume | wait SECONDS | show [PATH] | quit\n"
 				: "ERROR: " + x + "\n");
 		}
+		Shown(o, Appodeal.shown, ref adsSeen, "ad shown: ");
+		Shown(o, AppLovin.shown, ref appLovinSeen, "ad shown: ");
+		if (banner != Appodeal.bannerVisible) o.Append((banner = Appodeal.bannerVisible) ? "banner shown\n" : "banner hidden\n");
+		Shown(o, NativeShare.files, ref sharesSeen, "shared: ");
 		if (seen > Engine.errors.Count) seen = 0;
 		for (; seen < Engine.errors.Count; seen++)
 		{
@@ -100,6 +116,13 @@ public static class GameHost
 			o.Append("ERROR: " + l[0].Trim() + (at == null ? "" : " " + Regex.Replace(at.Trim(), " in .*[/\\\\]", " in ")) + "\n");
 		}
 		return o.ToString();
+	}
+
+	// The ad and share stand-ins' records since the last command, one line each.
+	static void Shown(StringBuilder o, List<string> records, ref int read, string label)
+	{
+		if (read > records.Count) read = 0;
+		for (; read < records.Count; read++) o.Append(label + records[read] + "\n");
 	}
 
 	static IEnumerable<GameObject> Roots() { return SceneManager.GetActiveScene().GetRootGameObjects(true); }

@@ -61,7 +61,7 @@ static class Scenes
 		switch (scene)
 		{
 			case "Home":
-				Add<HomeScene>(canvas, "leaderboardPopup", Pop<LeaderboardManager>("LeaderboardPopup", "Content", "Scroll/Content", "item", Prefab("LeaderboardItem"),
+				Add<HomeScene>(canvas, "leaderboardPopup", Pop<LeaderboardManager>("LeaderboardPopup", OwnRow, "Content", "Scroll/Content", "item", Prefab("LeaderboardItem"),
 						"loading", "loading", "ownItem", "ownItem", "avatars", Sprites(4)),
 					"langPopup", Pop<LangManager>("LangPopup", "Content", "Scroll/Content", "loading", "loading",
 						"item", Prefab("LangItem", g => C(g, "changeLangButton").AddComponent<ChangeLangController>())));
@@ -220,6 +220,14 @@ static class Scenes
 			if (typeof(T) != typeof(Popup)) Add<T>(g, f);
 			if (more != null) more(g);
 		});
+	}
+
+	// The leaderboard's own row: rank, score, the name field with its save button, and the name label a save fills.
+	static void OwnRow(GameObject popup)
+	{
+		foreach (string text in new[] { "score", "rank/text", "name" }) C(popup, "ownItem/" + text).AddComponent<Text>();
+		C(popup, "ownItem/name_input").AddComponent<InputField>();
+		C(popup, "ownItem/saveButton");
 	}
 
 	// A board block: Image, the four arms that draw its connections, the number Text.

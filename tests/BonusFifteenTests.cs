@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -43,7 +44,7 @@ public class BonusFifteenTests : GameTest
 	}
 
 	[Fact]
-	public void TheEndlessGameMergesClearsAroundASevenEndsWithGoldAndUnlocksTheLevels()
+	public async Task TheEndlessGameMergesClearsAroundASevenEndsWithGoldAndUnlocksTheLevels()
 	{
 		string prefs = Path.GetTempFileName();
 		Boot(prefs);
@@ -81,14 +82,24 @@ public class BonusFifteenTests : GameTest
 		for (int i = 0; i < 300 && GameObject.Find("Canvas/RewardedVideoPopup(Clone)") == null; i++)
 			if (!TapGroup(board)) Run("wait 1");
 		string over = Run("click Canvas/RewardedVideoPopup(Clone) clickedNo\nwait 1\nshow Canvas/GameOverPopup(Clone)");
-		int earned = BonusFifteenManager.instance.calculateGold();
+		// Not the first session: a 100 points a gold up to 1000, then 10 and one a 500 more (up to 5000), rounded up.
+		int score = BonusFifteenManager.instance.score, earned = score > 1000 ? 10 + (score + 499 - 1000) / 500 : (score + 99) / 100;
 		Assert.Equal(gold + earned, GoldManager.count());
-		Assert.Contains("earned\n      gold: \"" + earned + "\"\n    score: \"" + BonusFifteenManager.instance.score + "\"", over);
+		Assert.Contains("earned\n      gold: \"" + earned + "\"\n    score: \"" + score + "\"", over);
+		// The game over, and a retry, drop this mode's saved strike price.
+		Assert.Equal(0, PlayerPrefs.GetInt("Game.BonusFifteenLastThunderstormGold"));
+		// The share image is made of the board on screen.
+		string[] cells = await SharedCells();
+		Assert.Equal(36, cells.Length);
+		Assert.All(cells, c => Assert.Equal(board.boardMatrix[c[0] - '0', c[2] - '0'] + "", c.Split(';')[3]));
 		Assert.Contains("score: \"0\"", Run("click Canvas/GameOverPopup(Clone) retryGame+Close\nwait 2\nshow Canvas/CenterGroup/ScoreGroup"));
+		TapGroup(board);
+		Run("click Canvas/CenterGroup/Buttons/RetryButton OnMouseDown\nwait 2");
+		Assert.Equal(0, PlayerPrefs.GetInt("Game.BonusFifteenLastThunderstormGold"));
 
 		string list = Run("click Canvas/CenterGroup/Buttons/PauseButton OpenPopup\nclick Canvas/SettingsPopup(Clone)/HomeButton PerformTransition\nwait 1.5\n" + ToList + "\nshow Canvas");
 		Assert.Contains("LockedGroup (inactive)", list);
-		Assert.Contains("bestText: \"Best : " + PlayerPrefs.GetInt("Game.bestScoreBonusFifteen") + "\"", list);
+		Assert.Contains("bestText: \"Best : " + score + "\"", list);
 	}
 
 	[Fact]

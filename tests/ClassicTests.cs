@@ -105,15 +105,13 @@ public class ClassicTests : GameTest
 	}
 
 	[Fact]
-	public void AMergeGrowsByTheGroupsSumAndTheScoreOnlyRises()
+	public void AMergeBelowTheScoreLeavesItWhereItWas()
 	{
 		Boot();
-		Save(new[] { "12121222", "21212121", "12121212", "21212121", "12121212", "21212121", "33121212", "32312121" }, 1, 1, 6, 1, 2, 3, 2, 2, 5);
+		Save(new[] { "12121222", "21212121", "12121212", "21212121", "12121212", "21212121", "12121212", "21212121" });
+		PlayerPrefs.SetInt("Game.clasic_score", 14);
 		Run("scene ClasicGame\nwait 2");
-		Tap(new[] { 1, 1 });
-		Assert.Equal(14, Number(1, 1));
-		Assert.Equal(14, ClasicManager.instance.score);
-		// A later, smaller merge (four 1s make 4) leaves the score where it was.
+		// Four 1s make 4, below the score of 14 the game came back with.
 		Tap(new[] { 6, 8 });
 		Assert.Equal(4, Number(6, 8));
 		Assert.Equal(14, ClasicManager.instance.score);

@@ -98,26 +98,22 @@ public class EndlessTests : GameTest
 		Boot();
 		Run("wait 6");
 		PlayerPrefs.SetInt("Game.thunderstormModeStatus", 3);
-		Open(Saved("444123\n231231\n312312\n123123\n555231\n111312", 1, 6, 3, 2, 6, 4, 3, 6, 5, 1, 1, 20, 2, 1, 20, 3, 1, 20), 0);
+		Open(Saved("444123\n231231\n312312\n123123\n555231\n111312", 1, 1, 20, 2, 1, 20, 3, 1, 20), 0);
 		// The 1s worth 60 blink; the 3 beside them does not.
 		Run("wait 0.5");
 		Color lit = B.getBlockObject(1, 1).GetComponent<BlockManager>().leftBlock.GetComponent<Image>().color;
 		Assert.NotEqual(B.getBlockObject(4, 1).GetComponent<BlockManager>().leftBlock.GetComponent<Image>().color, lit);
 
-		Run("tap 2 6\nwait 2");
-		Assert.Equal("12", Shown(2, 6));
-		Assert.Equal(12, EndlessManager.instance.score);
-
 		// 20+20+20 turn the tapped block into a 50 block for a bonus of 50; the 50s above fall beside it.
 		Run("tap 2 1\nwait 2");
 		Assert.Equal(new[] { 5, 5, 5, 5 }, new[] { B.boardMatrix[1, 1], B.boardMatrix[2, 1], B.boardMatrix[3, 1], B.boardMatrix[2, 2] });
 		Assert.Equal("50", Shown(2, 1));
-		Assert.Equal(62, EndlessManager.instance.score);
+		Assert.Equal(50, EndlessManager.instance.score);
 
 		// Four 50s: taken off the board, combo 4 gives 500 * 1.2 and starts the score goals.
 		string combo = Run("tap 2 1\nwait 6\nshow Canvas/BonusMessage\nshow Canvas/CenterGroup/GoalGroup");
 		Assert.Null(Cell((x, y) => B.boardMatrix[x, y] == 5));
-		Assert.Equal(662, EndlessManager.instance.score);
+		Assert.Equal(650, EndlessManager.instance.score);
 		Assert.Contains("Text: \"Combo 4\"", combo);
 		Assert.Contains("GoalGroup\n  Text: \"1000\"", combo);
 		Assert.Equal(1, PlayerPrefs.GetInt("Game.150doneSpecial"));

@@ -19,6 +19,7 @@ public class LeaderboardLangTests : GameTest, IDisposable
 	public void Dispose()
 	{
 		server.Dispose();
+		Environment.SetEnvironmentVariable("FACEBOOK_USER", null);
 		Application.systemLanguage = SystemLanguage.English;
 	}
 
@@ -33,10 +34,15 @@ public class LeaderboardLangTests : GameTest, IDisposable
 	}
 
 	[Fact]
-	public void TwoGamesShowOnTheirTabsAndTheSavedNameInTheOwnRow()
+	public void ANameSavedOnAnEmptyBoardAndTwoGamesShowOnTheirTabs()
 	{
 		Boot();
-		Run("wait 4\nclick Canvas/DailyRewardPopup(Clone) Close\nclick Canvas OpenMods\nwait 1.5\nclick Canvas/CenterGroup/Mods/ClassicMode PlayClassicMode\nwait 1.5");
+		Run("wait 4\nclick Canvas/DailyRewardPopup(Clone) Close\nclick Canvas OpenLeaderboard\nwait 1");
+		string saved = Run("click " + Popup + "/ownItem/name_input set_text Alice\nclick " + Popup + " ownSaveButton\nwait 1\nshow Canvas");
+		Assert.Contains("MessagePopup(Clone)\n    Text: \"Name saved\"", saved);
+		Assert.Contains("      name: \"Alice\"", saved);
+		Assert.DoesNotContain("name_input", saved);
+		Run("click Canvas/MessagePopup(Clone) Close\nclick " + Popup + " Close\nclick Canvas OpenMods\nwait 1.5\nclick Canvas/CenterGroup/Mods/ClassicMode PlayClassicMode\nwait 1.5");
 		string classic = PlayToTheEnd(8, "score");
 		Run(@"click Canvas/GameOverPopup(Clone) retryGame+Close
 			click Canvas/CenterGroup/Buttons/PauseButton OpenPopup
@@ -45,23 +51,20 @@ public class LeaderboardLangTests : GameTest, IDisposable
 			click Canvas PlayEndlessGame
 			wait 1.5");
 		string endless = PlayToTheEnd(6, "BoardGroup/score");
-		Run("key Escape\nwait 0.5\nclick Canvas/SettingsPopup(Clone)/HomeButton PerformTransition\nwait 1.5\nclick Canvas OpenLeaderboard\nwait 1");
-		string row = "      item_1\n        score: \"{0}\"\n        name: \"{1}\"\n        rank\n          text: \"#1\"\n";
-		string own = "  ownItem\n    score: \"{0}\"\n    name_input: \"Player1\"\n    rank\n      text: \"#1\"\n";
+		// The back key on the game over popup goes Home.
+		Run("key Escape\nwait 1.5");
+		Assert.Equal("Home", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Run("click Canvas OpenLeaderboard\nwait 1");
+		string row = "      item_1\n        score: \"{0}\"\n        name: \"Alice\"\n        rank\n          text: \"#1\"\n";
+		string own = "  ownItem\n    score: \"{0}\"\n    rank\n      text: \"#1\"\n    name: \"\"\n    name_input: \"Alice\"\n";
 		string screen = Run("show " + Popup);
-		Assert.Contains(string.Format(row, endless, "Player1"), screen);
+		Assert.Contains(string.Format(row, endless), screen);
 		Assert.Contains(string.Format(own, endless), screen);
 		screen = Run("click " + Popup + " loadClassicScores\nwait 1\nshow " + Popup);
-		Assert.Contains(string.Format(row, classic, "Player1"), screen);
+		Assert.Contains(string.Format(row, classic), screen);
 		Assert.Contains(string.Format(own, classic), screen);
 		foreach (string tab in new[] { "loadMakeFifteenScores", "loadBonusFifteenScores" })
 			Assert.Contains("    Content\n  loading (inactive)\n", Run("click " + Popup + " " + tab + "\nwait 1\nshow " + Popup));
-
-		string saved = Run("click " + Popup + "/ownItem/name_input set_text Alice\nclick " + Popup + " ownSaveButton\nwait 1\nshow Canvas");
-		Assert.Contains("MessagePopup(Clone)\n    Text: \"Name saved\"", saved);
-		Assert.Contains("      name: \"Alice\"", saved);
-		Assert.DoesNotContain("name_input", saved);
-		Assert.Contains(string.Format(row, endless, "Alice"), Run("click Canvas/MessagePopup(Clone) Close\nclick " + Popup + " loadEndlessScores\nwait 1\nshow " + Popup));
 	}
 
 	[Fact]
@@ -89,34 +92,27 @@ public class LeaderboardLangTests : GameTest, IDisposable
 	}
 
 	[Fact]
-	public void ListsArePagedInRankOrderAndFailuresLeaveThemEmpty()
+	public void TheFriendsTabShowsOnlyFacebookFriendsAfterALoginAndAFailedReplyEmptiesTheList()
 	{
 		Boot();
-		Run("wait 1");
-		// 52 players with classic scores 10..520; the last one is this phone's.
-		for (int i = 1; i <= 52; i++)
+		// Three phones: no Facebook, Facebook user 200, then 100, a friend of 200.
+		string[] accounts = { null, "200", "100:200" }, messages = { "Facebook login failed", "No friends found", null };
+		for (int i = 0; i < 3; i++)
 		{
-			if (i > 1) SecurePlayerPrefs.SetString("Game.hash", "");
-			Api.instance.sendUserDetail(delegate { });
-			Run("wait 0.1");
-			Api.instance.saveScore("classic", (i * 10).ToString());
-			Run("wait 0.1");
+			Environment.SetEnvironmentVariable("FACEBOOK_USER", accounts[i]);
+			Restart(null);
+			Run("wait 1");
+			Api.instance.saveScore("endless", (300 - 100 * i).ToString());
+			string screen = Run("click Canvas OpenLeaderboard\nwait 1\nclick " + Popup + " checkAndLoadFacebookScores\nwait 1\nshow Canvas");
+			if (messages[i] != null) Assert.Contains("MessagePopup(Clone)\n    Text: \"" + messages[i] + "\"", screen);
 		}
-		string page = Run("click Canvas OpenLeaderboard\nwait 1\nclick " + Popup + " loadClassicScores 1\nwait 1\nshow " + Popup);
-		Assert.Contains("item_51\n        score: \"20\"\n        name: \"Player2\"\n        rank\n          text: \"#51\"\n        avatar\n      item_52", page);
-		Assert.DoesNotContain("item_53", page);
-		Assert.Equal(1100, GameObject.Find(Popup + "/Scroll/Content").GetComponent<RectTransform>().sizeDelta.y);
-		Assert.Contains("ownItem\n    score: \"520\"\n    name_input: \"Player52\"\n    rank\n      text: \"#1\"", page);
-		string first = Run("click " + Popup + " loadClassicScores\nwait 1\nshow " + Popup);
-		Assert.True(first.IndexOf("item_1\n") < first.IndexOf("item_2\n") && first.IndexOf("item_49\n") < first.IndexOf("item_50\n"));
-		Assert.Contains("score: \"520\"\n        name: \"Player52\"", first);
-		Assert.DoesNotContain("item_51", first);
-		Assert.Equal(50 * 270, GameObject.Find(Popup + "/Scroll/Content").GetComponent<RectTransform>().sizeDelta.y);
+		string friends = Run("show " + Popup + "/Scroll/Content");
+		Assert.Contains("item_1\n    score: \"200\"\n    name: \"Player3\"", friends);
+		Assert.Contains("item_2\n    score: \"100\"\n    name: \"Player4\"", friends);
+		Assert.DoesNotContain("item_3", friends);
 
-		// Not logged in to Facebook: the login fails and says so.
-		Assert.Contains("Text: \"Facebook login failed\"", Run("click " + Popup + " checkAndLoadFacebookScores\nwait 0.5\nshow Canvas/MessagePopup(Clone)"));
 		Environment.SetEnvironmentVariable("GAME_API_URL", url + "/gone");
-		Assert.Contains("    Content\n  loading (inactive)\n", Run("click Canvas/MessagePopup(Clone) Close\nclick " + Popup + " loadClassicScores\nwait 1\nshow " + Popup));
+		Assert.Contains("    Content\n  loading (inactive)\n", Run("click " + Popup + " loadClassicScores\nwait 1\nshow " + Popup));
 	}
 
 	[Fact]

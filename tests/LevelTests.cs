@@ -11,11 +11,11 @@ public class LevelTests : GameTest
 	static LevelBoardManager B { get { return LevelManager.instance.boardScript; } }
 
 	// A cell of a group of at least min blocks of that type (the colour a player looks for), as "X Y".
-	static string Group(int type, int min = 3)
+	static string Group(int type, int min = 3, int max = 36)
 	{
 		for (int x = 1; x <= Settings.columns; x++)
 			for (int y = 1; y <= Settings.rows; y++)
-				if (B.boardMatrix[x, y] == type && B.getConnectionMatrix(x, y).Count + 1 >= min) return x + " " + y;
+				if ((type == 0 || B.boardMatrix[x, y] == type) && B.getConnectionMatrix(x, y).Count + 1 >= min && B.getConnectionMatrix(x, y).Count + 1 <= max) return x + " " + y;
 		return null;
 	}
 
@@ -36,6 +36,9 @@ public class LevelTests : GameTest
 		Assert.Contains("moveCount: \"20\"", bar);
 		Assert.Equal(36, GameObject.Find("Canvas/CenterGroup/Board").transform.childCount);
 
+		// Mod 1 merges groups of three or more: a pair is refused.
+		Run("tap " + Group(0, 2, 2) + "\nwait 1");
+		Assert.Equal(0, B.moveCount);
 		int gold = GoldManager.count();
 		string passed = Run("tap " + Group(1, 4) + "\nwait 3\nshow Canvas/LevelPassedPrefab(Clone)");
 		Assert.Contains("Text: \"Level 1\"\n  gold_row\n    gold: \"3\"", passed);
@@ -56,6 +59,11 @@ public class LevelTests : GameTest
 		list = Run("click Canvas/CenterGroup/Groups/Mod1_Easy goToLevelList\nwait 1.5\nshow Canvas/CenterGroup/Mask/Scroll/Content");
 		Assert.Contains("level_1\n    active\n      Text: \"1\"\n      stars\n        star1\n        star2\n        star3\n", list);
 		Assert.Contains("level_2\n    active\n      Text: \"2\"\n    locked (inactive)\n  level_3\n    active (inactive)", list);
+
+		// Mod 4 merges pairs.
+		Run("scene Mod4Groups\nclick Canvas/CenterGroup/Groups/Mod4_Easy goToLevelList\nwait 1.5\nclick Canvas/CenterGroup/Mask/Scroll/Content/level_1 loadLevel\nwait 1.5");
+		Run("tap " + Group(0, 2, 2) + "\nwait 1.5");
+		Assert.Equal(1, B.moveCount);
 	}
 
 	[Fact]
@@ -88,8 +96,10 @@ public class LevelTests : GameTest
 		// A merge that reaches no goal uses the last move.
 		string over = Run("tap " + Group(2) + "\nwait 3\nshow Canvas/LevelGameOverPrefab(Clone)");
 		Assert.Contains("levelText: \"Level 1\"\n  videoAds\n", over);
-		Assert.Contains("moveCount: \"1\"", Run("click Canvas/LevelGameOverPrefab(Clone) retryClicked+Close\nwait 1.5\nshow Canvas/CenterGroup/levelBar"));
+		// The back key on the popup retries the level.
+		Assert.Contains("moveCount: \"1\"", Run("key Escape\nwait 1.5\nshow Canvas/CenterGroup/levelBar"));
 		Assert.Equal(0, B.moveCount);
+		Run("click Canvas/LevelGameOverPrefab(Clone) Close");
 
 		Run("tap " + Group(2) + "\nwait 3");
 		int gold = GoldManager.count();
@@ -111,10 +121,13 @@ public class LevelTests : GameTest
 		string shop = Run("click Canvas/BottomGroup/BoostGroup/Move OnMouseDown\nwait 1\nshow Canvas/InAppPopup(Clone)\nshow Canvas/CenterGroup/levelBar/moveGroup");
 		Assert.Contains("infoText: \"Not enough gold\"", shop);
 		Assert.Contains("moveCount: \"1\"", shop);
-		// A refused Thunderstorm leaves the board playable.
-		shop = Run("click Canvas/InAppPopup(Clone) Close\nclick Canvas/BottomGroup/BoostGroup/Thunderstorm OnMouseDown\nwait 0.5\ntap 1 1\nwait 1\nshow Canvas/InAppPopup(Clone)");
-		Assert.Contains("infoText: \"Not enough gold\"", shop);
-		Assert.False(Settings.isGameBusy);
+		// A refused Thunderstorm or Magnet leaves the board playable.
+		foreach (string boost in new[] { "Thunderstorm", "Magnet" })
+		{
+			shop = Run("click Canvas/InAppPopup(Clone) Close\nclick Canvas/BottomGroup/BoostGroup/" + boost + " OnMouseDown\nwait 0.5\ntap 1 1\nwait 1\nshow Canvas/InAppPopup(Clone)");
+			Assert.Contains("infoText: \"Not enough gold\"", shop);
+			Assert.False(Settings.isGameBusy);
+		}
 		Run("tap " + Group(1) + "\nwait 2");
 		Assert.Equal(4, B.moveCount);
 	}

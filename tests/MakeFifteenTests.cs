@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -44,7 +45,7 @@ public class MakeFifteenTests : GameTest
 	}
 
 	[Fact]
-	public void ANewPlayerPlaysTheEndlessGameToItsEndWhichUnlocksTheLevels()
+	public async Task ANewPlayerPlaysTheEndlessGameToItsEndWhichUnlocksTheLevels()
 	{
 		Boot();
 		string list = Run("wait 6\n" + ToList + "\nshow Canvas");
@@ -71,17 +72,24 @@ public class MakeFifteenTests : GameTest
 			Run(c == null ? "wait 1" : "tap " + c + "\nwait 2");
 		}
 		Assert.Equal(2, PlayerPrefs.GetInt("MakeFifteenTutorialMode"));
-		// The first game pays at least 10 gold.
-		int score = MakeFifteenManager.instance.score, earned = Math.Max(10, MakeFifteenManager.instance.calculateGold());
+		// Gold by the number reached (5 pays 1 ... 13 pays 50); the first game pays at least 10.
+		int score = MakeFifteenManager.instance.score, earned = Math.Max(10, new[] { 0, 0, 0, 0, 0, 1, 3, 6, 10, 15, 21, 28, 36, 50 }[score]);
 		string over = Run("show Canvas/GameOverPopup(Clone)");
 		Assert.Contains("gold: \"" + earned + "\"\n    score: \"" + score + "\"", over);
 		Assert.Equal(10 + earned, GoldManager.count());
+		// The share image is made of the board on screen.
+		string[] cells = await SharedCells();
+		Assert.Equal(25, cells.Length);
+		Assert.All(cells, c => Assert.Equal(B.boardMatrix[c[0] - '0', c[2] - '0'] + "", c.Split(';')[3]));
 
 		Run("click Canvas/GameOverPopup(Clone) retryGame+Close\nwait 2");
 		Assert.Contains("score: \"0\"", Run("show Canvas/CenterGroup/ScoreGroup"));
 		Run("click Canvas/BottomGroup/BoostGroup/Thunderstorm OnMouseDown\nwait 1\ntap 3 3\nwait 2");
 		Assert.Equal(earned - 5, GoldManager.count());
 		Assert.Contains("goldText: \"30\"", Run("show Canvas/BottomGroup/BoostGroup"));
+		// A retry after a merge drops this mode's saved strike price.
+		Run("tap " + Cell(true) + "\nwait 2\nclick Canvas/CenterGroup/Buttons/RetryButton OnMouseDown\nwait 2");
+		Assert.Equal(0, PlayerPrefs.GetInt("Game.MakeFifteenLastThunderstormGold"));
 
 		list = Run("click Canvas/CenterGroup/Buttons/PauseButton OpenPopup\nclick Canvas/SettingsPopup(Clone)/HomeButton PerformTransition\nwait 1.5\n" + ToList + "\nshow Canvas");
 		Assert.Contains("LockedGroup (inactive)", list);

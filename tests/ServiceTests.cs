@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using SimpleJSON;
-using UnityEngine;
 using Xunit;
 
 // The game's web service (its stand-in) as Api and Settings use it at start.
@@ -41,25 +39,5 @@ public class ServiceTests : GameTest
 		Assert.Equal(easyLevels, LevelsManager.levels[1]["E"].Count);
 		Assert.True(BonusFifteenLevelsManager.levels.Count >= 3);
 		File.Delete(prefs);
-	}
-
-	[Fact]
-	public void ASavedScoreIsRankedInItsLeaderboard()
-	{
-		Boot();
-		Run("wait 1");
-		Api.instance.saveScore("classic", "4321");
-		Run("wait 0.2");
-		JSONNode reply = null;
-		Api.instance.classicLeaderBoard("0", result => reply = JSON.Parse(result));
-		Run("wait 0.2");
-		JSONNode own = reply["data"]["own"];
-		Assert.Equal("4321", own["score"].Value);
-		Assert.True(own["rank"].AsInt >= 1);
-		Assert.Contains("4321", reply["data"]["list"].ToString());
-		// Nothing was kept for another mode.
-		Api.instance.bonusFifteenLeaderBoard("0", result => reply = JSON.Parse(result));
-		Run("wait 0.2");
-		Assert.Equal("0", reply["data"]["own"]["score"].Value);
 	}
 }

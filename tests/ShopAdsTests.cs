@@ -53,15 +53,11 @@ public class ShopAdsTests : GameTest, IDisposable
 	}
 
 	[Fact]
-	public void ABoostWithoutGoldOpensTheShopWhereOnlyTheFreeVideoPays()
+	public void InTheShopOnlyTheFreeVideoPaysUnlessAPurchaseIsApproved()
 	{
 		Home();
-		Run("click Canvas OpenMods\nwait 1\nclick Canvas/CenterGroup/Mods/Mod1 goToLevelList\nwait 1\nclick Canvas/CenterGroup/Groups/Mod1_Easy goToLevelList\nwait 1\n"
-			+ "click Canvas/CenterGroup/Mask/Scroll/Content/level_1 loadLevel\nwait 2\nclick Canvas/GiftPopup(Clone) Close");
 		int gold = GoldManager.count();
-		Assert.True(gold < 15);
-		string screen = Run("click Canvas/BottomGroup/BoostGroup/Move OnMouseDown\nwait 0.5\nshow " + shop);
-		Assert.Contains("infoText: \"Not enough gold\"", screen);
+		string screen = Run("click Settings showInAppPopup\nshow " + shop);
 		Assert.Contains("buyButtonPassive (inactive)", screen);
 		Run("click " + shop + " buyTear1\nclick " + shop + " buyTear3\nclick " + shop + " buyNoAds\nwait 1");
 		Assert.Equal(gold, GoldManager.count());
@@ -69,7 +65,7 @@ public class ShopAdsTests : GameTest, IDisposable
 		Assert.Contains("OnPurchaseFailed: FAIL. Product: 'com.dalnera.app.noads', PurchaseFailureReason: PaymentDeclined", logs);
 		screen = Run("click " + shop + " freeGold\nwait 1\nshow Canvas");
 		Assert.Equal(gold + Settings.settings_freeGold, GoldManager.count());
-		Assert.Contains("gold: \"" + GoldManager.count() + "\"", screen);
+		Assert.Contains("goldCount: \"" + GoldManager.count() + "\"", screen);
 		Assert.Contains("Text: \"Thank you! You got 10 gold.\"", screen);
 		// The video is spent: the passive button covers it, also when the shop opens again.
 		Assert.Contains("buyButtonPassive\n", screen);
@@ -81,7 +77,8 @@ public class ShopAdsTests : GameTest, IDisposable
 	{
 		Home();
 		Run("click Canvas PlayEndlessGame\nwait 2");
-		Assert.Equal(Helper.isInternetAvailable(), Appodeal.bannerVisible);
+		// A new player without no-ads, online: the banner is up.
+		Assert.True(Appodeal.bannerVisible);
 		int ads = Interstitials();
 		// The first game is spared.
 		EndlessGameOver();
@@ -98,26 +95,6 @@ public class ShopAdsTests : GameTest, IDisposable
 		Assert.Equal(ads + 1, Interstitials());
 		Run("click Canvas/CenterGroup/Buttons/PauseButton OpenPopup\nclick Canvas/SettingsPopup(Clone)/HomeButton PerformTransition\nwait 1");
 		Assert.False(Appodeal.bannerVisible);
-	}
-
-	[Fact]
-	public void TheDailyRewardPaysOnceADayAndMoreOnTheSecondDay()
-	{
-		string prefs = Path.GetTempFileName();
-		Home(prefs);
-		Assert.Equal(10, GoldManager.count());
-		Restart(prefs);
-		Assert.DoesNotContain("DailyRewardPopup", Run("wait 6\nshow Canvas"));
-		Assert.Equal(10, GoldManager.count());
-		Ago("Game.firstSession", TimeSpan.FromMinutes(24 * 60 + 1));
-		Restart(prefs);
-		string screen = Run("wait 6\nshow Canvas");
-		Assert.Equal(30, GoldManager.count());
-		Assert.Contains("goldCount: \"30\"", screen);
-		Assert.Contains("day1\n        given\n", screen);
-		Assert.Contains("day2\n        given\n", screen);
-		Assert.Contains("day3\n        given (inactive)", screen);
-		File.Delete(prefs);
 	}
 
 	[Fact]

@@ -1,7 +1,10 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
+using System.Threading.Tasks;
+using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
@@ -52,6 +55,14 @@ public abstract class GameTest
 			output += GameHost.Execute(line.Trim());
 		Assert.DoesNotContain("ERROR", output);
 		return output;
+	}
+
+	// Shares the game over board; returns the cells sent to the service, "x;y;number;type".
+	protected static async Task<string[]> SharedCells()
+	{
+		Run("click Canvas/GameOverPopup(Clone) shareImage\nwait 2");
+		JSONArray shared = JSON.Parse(await new HttpClient().GetStringAsync(Service.url + "/_posted?i=shareImage")).AsArray;
+		return shared[shared.Count - 1]["data"].Value.Split('|');
 	}
 
 	// A board as the boards save it, "x;y;number;type" cells joined by "|". Rows are top first, their cells one

@@ -151,8 +151,6 @@ namespace GameServer
 				return leaderboard(user, "bonusFifteen", form, null);
 			case "facebook_leaderboard":
 				return leaderboard(user, "endless", form, form["friends"]);
-			case "getScoreList":
-				return leaderboard(user, "endless", form, form["friendList"]);
 			case "updateName":
 				if (user == null) return fail;
 				user.name = form["name"];
@@ -160,8 +158,7 @@ namespace GameServer
 			case "saveToken":
 				if (user != null) user.facebookID = form["facebookID"];
 				return ok;
-			case "stats": case "statsNumber": case "ads": case "updateData": case "error": case "log": case "setThemeStatus":
-			case "saveLevelFail": case "saveModLevelFail": case "saveBoostReport": case "saveModLevelBoostReport":
+			case "log": case "saveLevelFail": case "saveModLevelFail": case "saveBoostReport":
 				return ok;
 			}
 			return fail;

@@ -117,6 +117,13 @@ namespace UnityEngine
 			inFrame = false;
 		}
 
+		// A message to every enabled script, as Unity sends OnApplicationPause when the phone puts the app in the background and back.
+		public static void SendToAll(string method, object arg)
+		{
+			foreach (MonoBehaviour m in behaviours.ToArray())
+				if (m.on && !m.destroyed) Call(m, method, arg);
+		}
+
 		public static void Run(float seconds, float step = 0.05f)
 		{
 			double end = now + seconds - 1e-6;
@@ -161,7 +168,7 @@ namespace UnityEngine
 			c.destroyed = true;
 		}
 
-		// For tests: everything goes at once without callbacks; PlayerPrefs and log listeners are cleared too. onFrame is kept.
+		// For tests: everything goes at once without callbacks; PlayerPrefs, log listeners and the Facebook login are cleared too. onFrame is kept.
 		public static void Reset()
 		{
 			foreach (GameObject g in objects.ToArray()) KillTree(g, false);
@@ -180,6 +187,7 @@ namespace UnityEngine
 			WWW.pending.Clear();
 			Application.ClearLog();
 			PlayerPrefs.DeleteAll();
+			Facebook.Unity.AccessToken.CurrentAccessToken = null;
 		}
 	}
 }
