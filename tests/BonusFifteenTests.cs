@@ -88,10 +88,7 @@ public class BonusFifteenTests : GameTest
 		Assert.Contains("earned\n      gold: \"" + earned + "\"\n    score: \"" + score + "\"", over);
 		// The game over, and a retry, drop this mode's saved strike price.
 		Assert.Equal(0, PlayerPrefs.GetInt("Game.BonusFifteenLastThunderstormGold"));
-		// The share image is made of the board on screen.
-		string[] cells = await SharedCells();
-		Assert.Equal(36, cells.Length);
-		Assert.All(cells, c => Assert.Equal(board.boardMatrix[c[0] - '0', c[2] - '0'] + "", c.Split(';')[3]));
+		await AssertSharedBoardIs(board, 36);
 		Assert.Contains("score: \"0\"", Run("click Canvas/GameOverPopup(Clone) retryGame+Close\nwait 2\nshow Canvas/CenterGroup/ScoreGroup"));
 		TapGroup(board);
 		Run("click Canvas/CenterGroup/Buttons/RetryButton OnMouseDown\nwait 2");

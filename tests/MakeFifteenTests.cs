@@ -77,10 +77,7 @@ public class MakeFifteenTests : GameTest
 		string over = Run("show Canvas/GameOverPopup(Clone)");
 		Assert.Contains("gold: \"" + earned + "\"\n    score: \"" + score + "\"", over);
 		Assert.Equal(10 + earned, GoldManager.count());
-		// The share image is made of the board on screen.
-		string[] cells = await SharedCells();
-		Assert.Equal(25, cells.Length);
-		Assert.All(cells, c => Assert.Equal(B.boardMatrix[c[0] - '0', c[2] - '0'] + "", c.Split(';')[3]));
+		await AssertSharedBoardIs(B, 25);
 
 		Run("click Canvas/GameOverPopup(Clone) retryGame+Close\nwait 2");
 		Assert.Contains("score: \"0\"", Run("show Canvas/CenterGroup/ScoreGroup"));

@@ -57,12 +57,14 @@ public abstract class GameTest
 		return output;
 	}
 
-	// Shares the game over board; returns the cells sent to the service, "x;y;number;type".
-	protected static async Task<string[]> SharedCells()
+	// Shares the game over board: the cells sent to the service, "x;y;number;type", are the board's, each with its type on screen.
+	protected static async Task AssertSharedBoardIs(BoardManager board, int cellCount)
 	{
 		Run("click Canvas/GameOverPopup(Clone) shareImage\nwait 2");
 		JSONArray shared = JSON.Parse(await new HttpClient().GetStringAsync(Service.url + "/_posted?i=shareImage")).AsArray;
-		return shared[shared.Count - 1]["data"].Value.Split('|');
+		string[] cells = shared[shared.Count - 1]["data"].Value.Split('|');
+		Assert.Equal(cellCount, cells.Length);
+		Assert.All(cells, c => Assert.Equal(board.boardMatrix[c[0] - '0', c[2] - '0'] + "", c.Split(';')[3]));
 	}
 
 	// A board as the boards save it, "x;y;number;type" cells joined by "|". Rows are top first, their cells one
