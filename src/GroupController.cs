@@ -22,7 +22,7 @@ public class GroupController: MonoBehaviour
 	/// Hides a group with no levels; the count text is still set on the hidden object.
 	/// </summary>
 	public void updateTexts(){
-		if (LevelsManager.levels[mod][group].Count == 0)
+		if (LevelsManager.levels.Count == 0 || LevelsManager.levels[mod][group].Count == 0)
 			this.gameObject.SetActive(false);
 
 		if (LevelsManager.levels.Count > 0)

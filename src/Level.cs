@@ -42,4 +42,8 @@ public class Level{
 	/// </summary>
 	public Dictionary<int[], int> iced = new Dictionary<int[], int>();
 	
+	/// <summary>
+	/// A copy for one game. Its goals, walls and ice are shared: a game replaces these, never changes them.
+	/// </summary>
+	public Level copy() { return (Level) MemberwiseClone(); }
 }

@@ -341,8 +341,9 @@ public class LevelBoardManager : BoardManager
 			makeConnection();
 		}
 
-        // The outcomes are checked in this order: level passed, then moves used up, then no
-        // playable group. Daily mode ends the game on a stuck board; other modes shuffle instead.
+        // The outcomes are checked in this order: level passed, then moves used up (not in time
+        // mode, where the limit is seconds), then no playable group. Daily mode ends the game on a
+        // stuck board; other modes shuffle instead.
         if(checkLevelPassed()) {
             if (LevelsManager.isTimeMod && coroutine != null)
 				StopCoroutine(coroutine);
@@ -369,7 +370,7 @@ public class LevelBoardManager : BoardManager
 				0
 			);
         }
-		else if (checkMoveCountReached()) {
+		else if (!LevelsManager.isTimeMod && checkMoveCountReached()) {
             LevelManager.instance.GameOver();
 			Api.instance.saveLevelFail(
 				"0",
@@ -404,7 +405,7 @@ public class LevelBoardManager : BoardManager
             } else {
 				shakeBoard();
 				yield return new WaitForSeconds(0.1f);
-				StartCoroutine(shuffleBoard());
+				yield return StartCoroutine(shuffleBoard());
 				Api.instance.saveLevelFail(
 					"2", LevelsManager.activeLevel.mod, LevelsManager.activeLevel.group,
 					LevelsManager.activeLevel.level, (LevelsManager.activeLevel.moveLimit-moveCount).ToString(), null
@@ -499,11 +500,10 @@ public class LevelBoardManager : BoardManager
 		// Moves are done by renaming objects. boardFix rebuilds both arrays from those names.
 		boardFix();
 		yield return new WaitForSeconds(0.25f);
-		// Keeps starting a new shuffle while no playable group exists. This has no upper bound if
-		// no arrangement can ever form a group.
+		// Shuffles again while no playable group exists, waiting for that shuffle to end. This has
+		// no upper bound if no arrangement can ever form a group.
 		while (checkShuffle()) {
-			StartCoroutine(shuffleBoard());
-			yield return new WaitForSeconds(0.35f);
+			yield return StartCoroutine(shuffleBoard());
 		}
 		makeConnection();
 	}

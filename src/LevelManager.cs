@@ -128,6 +128,8 @@ public class LevelManager : MonoBehaviour
     /// </summary>
     public void InitGame()
     {
+        // Each game plays on its own copy of the stored level, so bought moves and a spun board don't stay.
+        currentLevel = LevelsManager.activeLevel = LevelsManager.levels[currentLevel.mod][currentLevel.group][currentLevel.level].copy();
 		FacebookManager.instance.LogAchievedLevelEvent("Level");
 		Adjust.trackEvent(new AdjustEvent("9e7u2l"));
         videoAdClicked = false;
@@ -164,7 +166,7 @@ public class LevelManager : MonoBehaviour
         {
             GameObject.Find("Canvas/CenterGroup/levelBar/levelText").GetComponent<Text>().text = string.Format(Lang.instance.getKey("level_current_level"), currentLevel.level);
         }
-        GameObject.Find("Canvas/CenterGroup/Buttons/RetryButton").SetActive(false);
+        GameObject.Find("Canvas/CenterGroup/Buttons").transform.Find("RetryButton").gameObject.SetActive(false);
         GameObject.Find("Canvas/CenterGroup/levelBar/moveGroup/Text").GetComponent<Text>().text = (LevelsManager.isTimeMod) ? Lang.instance.getKey("level_time") : Lang.instance.getKey("level_move");
 
 		AdjustEvent adjustEvent = new AdjustEvent("nmyq6f");
@@ -546,7 +548,7 @@ public class LevelManager : MonoBehaviour
     {
         if (!LevelsManager.isTimeMod)
         {
-            // In move mode the bonus raises the level's limit itself, which changes the star
+            // In move mode the bonus raises this game's level limit, which changes the star
             // calculation too. In time mode 5 seconds are added and the move argument is not used.
             this.currentLevel.moveLimit = this.currentLevel.moveLimit + move;
             this.updateMoveCount();

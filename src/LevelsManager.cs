@@ -116,7 +116,8 @@ public class LevelsManager : MonoBehaviour
 		// higher; with 4 finished, level 5 is current.
 		int reachedLevel = LevelsManager.getFinishedLevel(LevelsManager.selectedLevelMode, LevelsManager.selectedLevelModeGroup) + 1;
 
-		gotoPage(reachedLevel+1);
+		// The current level's page, counted from 0; the last page once every level is finished.
+		gotoPage(Mathf.Min(reachedLevel, levels[selectedLevelMode][selectedLevelModeGroup].Count) - 1);
 
 		// Levels 1 to reachedLevel-1 are shown as finished with their stars; ContainsKey skips
 		// numbers the group does not have.

@@ -57,6 +57,8 @@ public class LevelTests : GameTest
 		Assert.Contains("Mod1_Easy\n    scoreGroup\n      Text: \"1/3\"", groups);
 		Assert.Contains("Mod3_Easy (inactive)", groups);
 		list = Run("click Canvas/CenterGroup/Groups/Mod1_Easy goToLevelList\nwait 1.5\nshow Canvas/CenterGroup/Mask/Scroll/Content");
+		// The list opens at level 2's page, counted from 0.
+		Assert.Equal(1, GameObject.Find("Canvas/CenterGroup/Mask/Scroll").GetComponent<ScrollSnapRect>().page);
 		Assert.Contains("level_1\n    active\n      Text: \"1\"\n      stars\n        star1\n        star2\n        star3\n", list);
 		Assert.Contains("level_2\n    active\n      Text: \"2\"\n    locked (inactive)\n  level_3\n    active (inactive)", list);
 
@@ -64,6 +66,18 @@ public class LevelTests : GameTest
 		Run("scene Mod4Groups\nclick Canvas/CenterGroup/Groups/Mod4_Easy goToLevelList\nwait 1.5\nclick Canvas/CenterGroup/Mask/Scroll/Content/level_1 loadLevel\nwait 1.5");
 		Run("tap " + Group(0, 2, 2) + "\nwait 1.5");
 		Assert.Equal(1, B.moveCount);
+	}
+
+	[Fact]
+	public void ATimeLevelEndsWhenItsSecondsRunOutNotItsMoves()
+	{
+		Boot();
+		Level("Mod3_Easy");
+		// The limit of a time level counts seconds; taps as many as it does not end the game.
+		LevelsManager.activeLevel.moveLimit = 1;
+		Run("tap " + Group(2) + "\nwait 2");
+		Assert.Null(GameObject.Find("Canvas/LevelGameOverPrefab(Clone)"));
+		Assert.Contains("levelText: \"Level 1\"", Run("wait 90\nshow Canvas/LevelGameOverPrefab(Clone)"));
 	}
 
 	[Fact]
@@ -92,7 +106,8 @@ public class LevelTests : GameTest
 	{
 		Boot();
 		Level("Mod1_Easy");
-		LevelManager.instance.currentLevel.moveLimit = 1;
+		// The level as stored and as played has one move.
+		LevelsManager.levels[1]["E"][1].moveLimit = LevelManager.instance.currentLevel.moveLimit = 1;
 		// A merge that reaches no goal uses the last move.
 		string over = Run("tap " + Group(2) + "\nwait 3\nshow Canvas/LevelGameOverPrefab(Clone)");
 		Assert.Contains("levelText: \"Level 1\"\n  videoAds\n", over);
@@ -108,6 +123,8 @@ public class LevelTests : GameTest
 		string moves = Run("click Canvas/LevelGameOverPrefab(Clone) Close\nclick Canvas/BottomGroup/BoostGroup/Move OnMouseDown\nwait 1\nshow Canvas/CenterGroup/levelBar/moveGroup");
 		Assert.Contains("moveCount: \"3\"", moves);
 		Assert.Equal(gold, GoldManager.count());
+		// Bought moves are this game's: the level keeps its own limit for later games.
+		Assert.Equal(1, LevelsManager.levels[1]["E"][1].moveLimit);
 
 		// Thunderstorm takes the tapped block for 15 gold and a move; Magnet every block of its type for 30.
 		GoldManager.increment(45 - gold);

@@ -1,4 +1,4 @@
-// Stand-in for the bought UI kit's ScrollSnapRect: a paged scroll list that keeps its page count and current page; nothing drags here, so dragStatus stays Idle.
+// Stand-in for the bought UI kit's ScrollSnapRect: a paged scroll list that keeps its page count and current page (pages counted from 0); nothing drags here, so dragStatus stays Idle.
 using UnityEngine;
 
 public class ScrollSnapRect : MonoBehaviour
