@@ -186,7 +186,7 @@ public class Api : MonoBehaviour {
 		data.Add("userID",SecurePlayerPrefs.GetString("Game.userID"));
 		data.Add ("version",Settings.app_version);
 		data.Add("app_name",Settings.app_name);
-		data.Add("platform",RuntimePlatform.IPhonePlayer.ToString());
+		data.Add("platform",Application.platform.ToString());
 		URLRequest.Post("api.php?i=user",data,new WWWCallBack((result)=>{
 			JSONNode json = JSON.Parse(result);
 
@@ -431,6 +431,7 @@ public class Api : MonoBehaviour {
 			if(result=="1"){
 				callBack(texture);
 			}else{
+				Destroy(texture);
 				callBack(null);
 			}
 		}));

@@ -433,9 +433,9 @@ public class BlockManager : MonoBehaviour
 
     public void unblinkColor()
     {
-        rightBlock.GetComponent<Image>().color = new Color(355, 133, 241, 255);
-        leftBlock.GetComponent<Image>().color = new Color(355, 133, 241, 255);
-        upBlock.GetComponent<Image>().color = new Color(355, 133, 241, 255);
-        downBlock.GetComponent<Image>().color = new Color(355, 133, 241, 255);
+        rightBlock.GetComponent<Image>().color = ThemeManager.GetThemeColor("B", type);
+        leftBlock.GetComponent<Image>().color = ThemeManager.GetThemeColor("B", type);
+        upBlock.GetComponent<Image>().color = ThemeManager.GetThemeColor("B", type);
+        downBlock.GetComponent<Image>().color = ThemeManager.GetThemeColor("B", type);
     }
 }

@@ -161,8 +161,8 @@ public class BoardManager : MonoBehaviour
 		{
 			for (int j = 1; j <= Settings.rows; j++)
 			{
-				// Only types 1 to 4 are grouped for highlighting.
-				if (boardMatrix[i, j] > 4) continue;
+				// Only types 1 to 4 are grouped for highlighting; empty cells (0) are skipped.
+				if (boardMatrix[i, j] == 0 || boardMatrix[i, j] > 4) continue;
 
 				List<Vector2> cons = getConnectionMatrix(i, j);
 				if (cons.Count < Settings.minimumConnectionCount - 1) continue;
@@ -290,9 +290,8 @@ public class BoardManager : MonoBehaviour
 		int maxY = 0;
 		int minY = Settings.rows;
 
-		// This scratch grid is 9x9 while the board arrays are 10x10, so it fits only when columns
-		// and rows are at most 8.
-		int[,] matrix = new int[9, 9];
+		// Sized 10x10 like the board arrays, so it fits columns and rows up to 9.
+		int[,] matrix = new int[10, 10];
 		//bul son yıkılmış noktanın yukarısındakileri
 		foreach (var item in cons)
 		{
@@ -455,7 +454,7 @@ public class BoardManager : MonoBehaviour
 		int endNumber = to;
 		// Steps are a tenth of the range, rounded up; for 3 to 25, step is 3.
 		int step = Mathf.CeilToInt(increment / (float)10);
-		int length = Mathf.CeilToInt((float)to - (float)from / step);
+		int length = Mathf.CeilToInt(((float)to - (float)from) / step);
 
 		if (blockManager != null)
 			for (int i = blockManager.connectionCount; i <= endNumber; i += step)

@@ -244,6 +244,8 @@ public class ClasicBoardManager : BoardManager{
 		LeanTween.cancel("blink");
 		yield return new WaitForSeconds(0.4f);
 		makeConnection();
+		// The continued board is saved, and so turns on again the restore that the game over turned off.
+		StartCoroutine(saveBoardState());
 	}
 	
 

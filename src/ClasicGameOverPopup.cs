@@ -24,8 +24,8 @@ public class ClasicGameOverPopup : MonoBehaviour {
 		// Clearing this flag before InitGame makes the new round build a fresh board instead of
 		// restoring the saved one.
 		PlayerPrefs.SetInt("Game.setupBoardFromStringForClasic", 0);
-		ClasicManager.instance.InitGame();
 		Settings.instance.sendAnalyticsEvent("Endless", "Restart", "score", ClasicManager.instance.score);
+		ClasicManager.instance.InitGame();
 	}
 
 	public void Start () {

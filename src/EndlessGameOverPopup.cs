@@ -24,9 +24,9 @@ public class EndlessGameOverPopup : MonoBehaviour
     /// </summary>
     public void retryGame()
     {
-        EndlessManager.instance.InitGame();
-
         Settings.instance.sendAnalyticsEvent("Classic", "Restart", "score", EndlessManager.instance.score);
+
+        EndlessManager.instance.InitGame();
     }
 
     public void Start()

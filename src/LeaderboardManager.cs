@@ -364,7 +364,9 @@ public class LeaderboardManager : MonoBehaviour
 				return;
 
 			ownItem.transform.FindChild("score").GetComponent<Text>().text = score.ToString("n0");
-			ownItem.transform.FindChild("name_input").GetComponent<InputField>().text = name;
+			// After the name was saved the input is gone and the name label holds it.
+			if(ownItem.transform.FindChild("name_input") != null)
+				ownItem.transform.FindChild("name_input").GetComponent<InputField>().text = name;
 			ownItem.transform.FindChild("rank/text").GetComponent<Text>().text = "#" + rank.ToString();
 		}
 		catch(Exception){

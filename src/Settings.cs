@@ -173,12 +173,11 @@ public class Settings : MonoBehaviour
 			PlayerPrefs.SetInt ("Game.learned150Mode", 1);
 		}
 
-		// Runs on first launch too, because GetFloat returns 0 for a missing key. float.Parse uses
-		// the current culture, so a comma-decimal locale reads "4.07" differently; the stored
-		// value and the comparison share that same parse.
-		if(PlayerPrefs.GetFloat("Game.version") != float.Parse(app_version))
+		// Runs on first launch too, because GetFloat returns 0 for a missing key. The version is
+		// parsed with the invariant culture, so "4.07" reads as 4.07 in every locale.
+		if(PlayerPrefs.GetFloat("Game.version") != float.Parse(app_version, System.Globalization.CultureInfo.InvariantCulture))
 		{
-			PlayerPrefs.SetFloat("Game.version", float.Parse(app_version));
+			PlayerPrefs.SetFloat("Game.version", float.Parse(app_version, System.Globalization.CultureInfo.InvariantCulture));
 			Lang.instance.changeLang (Helper.Get2LetterISOCodeFromSystemLanguage ());
 		}
 
@@ -261,6 +260,8 @@ public class Settings : MonoBehaviour
 		updateGoldText ();
 	}
 
+	Coroutine loadingPopupCloser;
+
 	public void LoadingPopup(bool status)
 	{
 		if (status) 
@@ -272,9 +273,9 @@ public class Settings : MonoBehaviour
 			}
 
 			OpenPrefab (loadingPopup);
-			// Each opening schedules its own 6-second close. An earlier timer can close a later
-			// popup early, and it also clears showWhenInterstitialLoaded.
-			StartCoroutine (CloseLoadingPopupAfter (6.0f));
+			// Each opening schedules its own 6-second close and stops the timer of an earlier one.
+			if (loadingPopupCloser != null) StopCoroutine (loadingPopupCloser);
+			loadingPopupCloser = StartCoroutine (CloseLoadingPopupAfter (6.0f));
 		}
 		else
 		{

@@ -26,8 +26,8 @@ public class rewardedVideoPopup : MonoBehaviour {
 
 		//set back button function
 		GetComponent<Popup>().onBackButtonCallback += () => {
-			// The back button counts as declining the offer.
-			clickedNo();
+			// The back button counts as declining the offer, or as the close button once the reward is earned.
+			if (EndlessManager.rewardedWatched) clickedOkey(); else clickedNo();
 		};
 	}
 

@@ -48,6 +48,29 @@ public class BoardRulesTests : GameTest
 	}
 
 	[Fact]
+	public void AGroupOnTheNinthColumnAndRowOfANineByNineBoardLosesItsLines()
+	{
+		BoardManager board = Board<BoardManager>("121212111\n212121212\n121212121\n212121212\n121212121\n212121212\n121212121\n212121212\n121212121");
+		Assert.Null(Record.Exception(() => board.removeConnection(9, 9)));
+	}
+
+	[Fact]
+	public void CellsEmptiedByAFallAreNotLitUpByTheBlocksThatLeftThem()
+	{
+		// Three blocks worth 20 each fall three rows, apart by type; the cells they left still hold them until the refill.
+		BoardManager board = Board<BoardManager>("1\n2\n1\n0\n0\n0");
+		for (int y = 4; y <= 6; y++)
+		{
+			BlockManager block = new GameObject("block").AddComponent<BlockManager>();
+			block.rightBlock = block.leftBlock = block.upBlock = block.downBlock = new GameObject("arm");
+			block.connectionCount = 20;
+			board.blockObjectHolder[1, y] = block.gameObject;
+		}
+		board.FallBlocks();
+		Assert.Equal(new Vector2(0, 0), board.checkLightup());
+	}
+
+	[Fact]
 	public void EndlessBoardsSpawnOnlyTheTypesTheirWeightsAllow()
 	{
 		Settings.gameMode = GameModes.Endless;

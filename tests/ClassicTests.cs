@@ -101,6 +101,11 @@ public class ClassicTests : GameTest
 		Assert.Contains("PauseButton\n  RetryButton (inactive)\n", Buttons());
 		Assert.False(B.checkGameOver());
 		Assert.Contains("no object", Run("show " + Popup));
+		// Left and opened again, the continued game comes back as it was.
+		string continued = Matrix();
+		Run(Home + Open);
+		Assert.Equal(continued, Matrix());
+		Assert.Equal(10, ClasicManager.instance.score);
 		File.Delete(prefs);
 	}
 
@@ -166,6 +171,7 @@ public class ClassicTests : GameTest
 	{
 		Boot();
 		Save(lastMove);
+		PlayerPrefs.SetInt("Game.clasic_score", 12);
 		Run("scene ClasicGame\nwait 2");
 		ClasicManager.instance.GameOver();
 		Run("wait 1\nclick " + Popup + " clickedYes+Close\nwait 2");
@@ -174,6 +180,7 @@ public class ClassicTests : GameTest
 
 		string old = Matrix();
 		Run("click " + Popup + " retryGame+Close\nwait 2");
+		Assert.Equal("event Endless/Restart/score/12", GoogleAnalyticsV4.hits.FindLast(h => h.Contains("/Restart/")));
 		Assert.NotEqual(old, Matrix());
 		Assert.Contains("score: \"0\"", Run("show Canvas/CenterGroup/ScoreGroup"));
 		Assert.Contains("PauseButton\n  RetryButton (inactive)\n", Buttons());

@@ -86,10 +86,23 @@ public class EndlessTests : GameTest
 		Assert.Equal(gold + 2, GoldManager.count());
 
 		string retried = Run("click Canvas/GameOverPopup(Clone) retryGame+Close\nwait 2\nshow Canvas");
+		Assert.Equal("event Classic/Restart/score/150", GoogleAnalyticsV4.hits.FindLast(h => h.Contains("/Restart/")));
 		Assert.DoesNotContain("GameOverPopup", retried);
 		Assert.Contains("score: \"0\"", retried);
 		Assert.False(B.checkGameOver());
 		Assert.Null(Cell((x, y) => B.boardMatrix[x, y] > 3));
+	}
+
+	[Fact]
+	public void AVideoWatchedToItsEndDoublesTheGoldAlsoWhenItsPopupIsLeftWithTheBackKey()
+	{
+		Boot();
+		Run("wait 6");
+		PlayerPrefs.SetInt("Game.thunderstormModeStatus", 3);
+		PlayerPrefs.SetInt("Game.endlessGameCount", 1);
+		Open(Saved(StuckAfterOneMove, 1, 6, 10, 1, 5, 20, 1, 4, 20), 100);
+		Assert.Contains("ButtonsOkey\n", Run("tap 1 4\nwait 4\nclick Canvas/RewardedVideoPopup(Clone) clickedYes\nwait 2\nshow Canvas/RewardedVideoPopup(Clone)"));
+		Assert.Contains("earned\n      gold: \"4\"", Run("key Escape\nwait 1\nshow Canvas/GameOverPopup(Clone)"));
 	}
 
 	[Fact]
@@ -103,6 +116,9 @@ public class EndlessTests : GameTest
 		Run("wait 0.5");
 		Color lit = B.getBlockObject(1, 1).GetComponent<BlockManager>().leftBlock.GetComponent<Image>().color;
 		Assert.NotEqual(B.getBlockObject(4, 1).GetComponent<BlockManager>().leftBlock.GetComponent<Image>().color, lit);
+		BlockManager unlit = B.getBlockObject(1, 1).GetComponent<BlockManager>();
+		unlit.unblinkColor();
+		Assert.Equal((Color)ThemeManager.theme.B1, unlit.leftBlock.GetComponent<Image>().color);
 
 		// 20+20+20 turn the tapped block into a 50 block for a bonus of 50; the 50s above fall beside it.
 		Run("tap 2 1\nwait 2");
