@@ -337,6 +337,7 @@ public class BonusFifteenBoardManager : BoardManager
         BonusFifteenManager.instance.boost.SetPassiveAll();
         moveCount++;
         StartCoroutine(Settings.instance.activateGame(0.25f));
+        StartCoroutine(saveBoardState());
 
         // Check the game over
         checkGameOverAndFinishGame();

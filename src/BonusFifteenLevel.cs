@@ -27,4 +27,7 @@ public class BonusFifteenLevel
 	/// never finds an entry.
 	/// </summary>
 	public Dictionary<int[], int> iced = new Dictionary<int[], int>();
+
+	// A copy for one game, which may raise its move limit without changing the stored level.
+	public BonusFifteenLevel copy() { return (BonusFifteenLevel) MemberwiseClone(); }
 }

@@ -336,8 +336,6 @@ public class BonusFifteenLevelBoardManager : BoardManager {
 
         //make new connections
         makeConnection();
-        //have to wait anim to deactivate
-        StartCoroutine(Settings.instance.activateGame(0.2f));
 
         if (checkGameOver())
         {
@@ -367,14 +365,15 @@ public class BonusFifteenLevelBoardManager : BoardManager {
             //go to shuffle board
             shakeBoard();
             yield return new WaitForSeconds(0.1f);
-            // Starts the shuffle on its own. This coroutine continues and may finish before the
-            // shuffle does.
-            StartCoroutine(shuffleBoard());
+            // Waits for the shuffle, so the board takes taps again only once it is playable.
+            yield return StartCoroutine(shuffleBoard());
 
             Api.instance.saveModLevelFail("BonusFifteenLevel","2",BonusFifteenLevelsManager.activeLevel.level,(BonusFifteenLevelsManager.activeLevel.moveLimit-moveCount).ToString(), null);
 
             Settings.instance.sendAnalyticsEvent("Levels", "BonusFifteenLevel_" + BonusFifteenLevelsManager.activeLevel.level.ToString(), "Shuffle", 0L);
         }
+        //have to wait anim to deactivate
+        StartCoroutine(Settings.instance.activateGame(0.2f));
     }
 
 
@@ -980,12 +979,10 @@ public class BonusFifteenLevelBoardManager : BoardManager {
         yield return new WaitForSeconds(0.25f);
 
 
-        // Shuffles again until a tappable group exists. The 0.35 s wait covers the nested
-        // shuffle's 0.1 s, 0.25 s and move tween.
+        // Shuffles again until a tappable group exists, each time waiting for the shuffle it starts.
         while (checkShuffle())
         {
-            StartCoroutine(shuffleBoard());
-            yield return new WaitForSeconds(0.35f);
+            yield return StartCoroutine(shuffleBoard());
         }
 
         makeConnection();

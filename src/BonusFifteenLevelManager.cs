@@ -112,6 +112,9 @@ public class BonusFifteenLevelManager : MonoBehaviour {
     }
 
     public void InitGame() {
+        // Each game plays on its own copy of the stored level, so extra moves bought in one game
+        // do not carry over to a retry or a later play.
+        currentLevel = BonusFifteenLevelsManager.activeLevel = BonusFifteenLevelsManager.getLevel(currentLevel.level).copy();
         updateGoldText();
         // Counted on every start, including retry and next level; checkInterstitialStatus and the
         // game-over reward read this count.
@@ -277,8 +280,8 @@ public class BonusFifteenLevelManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// In move mode the extra count raises the level's move limit; in time mode each call adds a
-    /// flat 5 seconds, whatever move is passed.
+    /// In move mode the extra count raises this game's copy of the level's move limit; in time mode
+    /// each call adds a flat 5 seconds, whatever move is passed.
     /// </summary>
     public void addMove(int move) {
         if (!LevelsManager.isTimeMod) {

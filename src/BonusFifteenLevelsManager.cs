@@ -79,9 +79,10 @@ public class BonusFifteenLevelsManager : MonoBehaviour{
 		// labelling them.
 		yield return new WaitForSeconds(0.2f);
 		// The level to play next is one past the last finished level; with 5 finished, level 6 is
-		// current and levels 1 to 5 get stars.
+		// current and levels 1 to 5 get stars. Pages count from 0, one a level: the current level's
+		// page is shown, or the last page once every level is finished.
 		int reachedLevel=getFinishedLevel()+1;
-		gotoPage(reachedLevel+1);
+		gotoPage(Mathf.Min(reachedLevel, levels.Count) - 1);
 		
 		for (int i=1 ; i<=reachedLevel-1; i++) {
 			// Levels saved as finished but absent from the dictionary are skipped.

@@ -24,9 +24,9 @@ public class BonusFifteenRewardedVideoPopup : MonoBehaviour
 		buttonsYesNo.SetActive (true);
 		buttonsOkey.SetActive (false);
 
-		// The back button is treated like pressing No.
+		// The back button is treated like pressing OK once the video was watched, and like No before.
 		GetComponent<Popup>().onBackButtonCallback += delegate {
-			clickedNo();
+			if (BonusFifteenManager.rewardedWatched) clickedOkey(); else clickedNo();
 		};
 	}
 
@@ -51,9 +51,10 @@ public class BonusFifteenRewardedVideoPopup : MonoBehaviour
 		buttonsYesNo.SetActive (false);
 		buttonsOkey.SetActive (true);
 
-		// Counts up from the shown gold to twice its value; the count-up from Start must have
-		// finished, or the parse reads a partial number.
-		StartCoroutine (Settings.instance.incrementText (goldText, int.Parse(goldText.text), int.Parse(goldText.text) * 2, 1));
+		// Stops the count-up from Start if it still runs, and counts up from the offered gold to
+		// twice its value.
+		StopAllCoroutines ();
+		StartCoroutine (Settings.instance.incrementText (goldText, BonusFifteenManager.instance.calculateGold (), BonusFifteenManager.instance.calculateGold () * 2, 1));
 	}
 
 	public void rewardedClosed() {

@@ -138,6 +138,61 @@ public class BonusFifteenTests : GameTest
 		Assert.Equal(gold + 15, GoldManager.count());
 		Assert.Contains("moveCount: \"3\"", Run("click Canvas/BottomGroup/BoostGroup/Move OnMouseDown\nwait 1\nshow Canvas/CenterGroup/levelBar"));
 		Assert.Equal(gold, GoldManager.count());
+
+		// Failed on the last bought move: the retry starts from the level's own 25 moves.
+		board.moveCount = 27;
+		Assert.True(TapGroup(board, 1));
+		Assert.Contains("moveCount: \"25\"", Run("click Canvas/BonusFifteenLevelGameOverPrefab(Clone) retryClicked+Close\nwait 2\nshow Canvas/CenterGroup/levelBar"));
+	}
+
+	[Fact]
+	public void AMoveThatLeavesNoGroupKeepsTheBoardUntilTheShuffleMakesOne()
+	{
+		Boot();
+		Run("wait 6");
+		BonusFifteenLevelsManager.levels[9] = BonusFifteenLevelsManager.activeLevel = new BonusFifteenLevel { level = 9, goal1 = 7, moveLimit = 20 };
+		Run("scene BonusFifteenLevel\nwait 1");
+		BonusFifteenLevelBoardManager board = BonusFifteenLevelManager.instance.boardScript;
+		// 5s and 6s, which a shuffle leaves in place, part the few low blocks; only 7s fall in.
+		string[] rows = { "656165", "565656", "656525", "165656", "156565", "121656" };
+		for (int x = 1; x <= 6; x++)
+			for (int y = 1; y <= 6; y++)
+			{
+				Object.Destroy(board.getBlockObject(x, y));
+				board.createBlock(x, y, rows[6 - y][x - 1] - '0');
+			}
+		Settings.type1PercentageBonusFifteenGame = Settings.type2PercentageBonusFifteenGame = Settings.type3PercentageBonusFifteenGame = Settings.type6PercentageBonusFifteenGame = 0;
+		Settings.type7PercentageBonusFifteenGame = 1;
+		Run("wait 1");
+
+		// The 1s make a 2 beside a 2 and a 1, with a 2 and a 1 apart: no group, so the low blocks are
+		// shuffled until the three 2s meet, and the board takes taps again only then (at 25 frames a second).
+		Run("tap 1 1");
+		for (int i = 0; i < 500 && Settings.isGameBusy; i++) Engine.Frame(0.04f);
+		Assert.False(board.checkGameOver());
+		string shuffled = string.Join("/", Enumerable.Range(1, 6).Select(y => Row(board.boardMatrix, y)));
+		Engine.Run(2, 0.04f);
+		Assert.Equal(shuffled, string.Join("/", Enumerable.Range(1, 6).Select(y => Row(board.boardMatrix, y))));
+	}
+
+	[Fact]
+	public void AVideoWatchedAtTheEndDoublesTheGoldAlsoWhenTheBackKeyClosesIt()
+	{
+		BonusFifteenBoardManager board = Endless(Edges);
+		PlayerPrefs.SetInt("Game.bonusFifteenGameCount", 2);
+		BonusFifteenManager.instance.updateScore(250);
+		int gold = GoldManager.count(), offered = BonusFifteenManager.instance.calculateGold();
+		int[,] stuck = new int[9, 9];
+		for (int x = 1; x <= 6; x++)
+			for (int y = 1; y <= 6; y++) stuck[x, y] = 1 + (x + y) % 2;
+		board.boardMatrix = stuck;
+		board.checkGameOverAndFinishGame();
+		for (int i = 0; i < 100 && GameObject.Find("Canvas/RewardedVideoPopup(Clone)") == null; i++) Run("wait 0.05");
+
+		// Watched as soon as it is offered, before the offer has counted up; then the back key.
+		Assert.Contains("goldText: \"" + offered * 2 + "\"", Run("click Canvas/RewardedVideoPopup(Clone) clickedYes\nwait 1.5\nshow Canvas/RewardedVideoPopup(Clone)"));
+		Assert.Contains("gold: \"" + offered * 2 + "\"", Run("key Escape\nwait 1\nshow Canvas/GameOverPopup(Clone)/BoardGroup/earned"));
+		Assert.Equal(gold + offered * 2, GoldManager.count());
 	}
 
 	[Fact]
@@ -213,8 +268,9 @@ public class BonusFifteenTests : GameTest
 	public void GoalsAreTakenOnePerMergeAndStarsFollowTheMovesLeft()
 	{
 		Boot();
-		BonusFifteenLevelsManager.activeLevel = new BonusFifteenLevel { level = 2, goal1 = 2, goal2 = 2, goal3 = 3, moveLimit = 20 };
-		Run("wait 6\nscene BonusFifteenLevel\nwait 1");
+		Run("wait 6");
+		BonusFifteenLevelsManager.levels[2] = BonusFifteenLevelsManager.activeLevel = new BonusFifteenLevel { level = 2, goal1 = 2, goal2 = 2, goal3 = 3, moveLimit = 20 };
+		Run("scene BonusFifteenLevel\nwait 1");
 		BonusFifteenLevelBoardManager board = BonusFifteenLevelManager.instance.boardScript;
 		// Each merge takes the first open goal of its number; goals 4 and 5 (0) count as met.
 		Assert.Equal(new[] { 1, 2, 0, 0 }, new[] { board.checkGoalCompleted(2), board.checkGoalCompleted(2), board.checkGoalCompleted(2), board.checkGoalCompleted(4) });
