@@ -49,9 +49,10 @@ public class rewardedVideoPopup : MonoBehaviour {
 		buttonsYesNo.SetActive(false);
 		buttonsOkey.SetActive(true);
 
-		// Doubles from the number goldText currently shows. For example, 40 counts up to 80 over
-		// one second.
-		StartCoroutine (Settings.instance.incrementText (goldText, int.Parse(goldText.text),int.Parse(goldText.text) * 2, 1));
+		// Stops the count-up from Start if it still runs, and doubles the offered gold. For example,
+		// 40 counts up to 80 over one second.
+		StopAllCoroutines ();
+		StartCoroutine (Settings.instance.incrementText (goldText, EndlessManager.instance.calculateGold(),EndlessManager.instance.calculateGold() * 2, 1));
 	}
 
 	public void rewardedClosed () {

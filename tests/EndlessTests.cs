@@ -101,7 +101,12 @@ public class EndlessTests : GameTest
 		PlayerPrefs.SetInt("Game.thunderstormModeStatus", 3);
 		PlayerPrefs.SetInt("Game.endlessGameCount", 1);
 		Open(Saved(StuckAfterOneMove, 1, 6, 10, 1, 5, 20, 1, 4, 20), 100);
-		Assert.Contains("ButtonsOkey\n", Run("tap 1 4\nwait 4\nclick Canvas/RewardedVideoPopup(Clone) clickedYes\nwait 2\nshow Canvas/RewardedVideoPopup(Clone)"));
+		Run("tap 1 4");
+		for (int i = 0; i < 100 && GameObject.Find("Canvas/RewardedVideoPopup(Clone)") == null; i++) Run("wait 0.05");
+		// Watched as soon as it is offered, before the offer has counted up.
+		string watched = Run("click Canvas/RewardedVideoPopup(Clone) clickedYes\nwait 2\nshow Canvas/RewardedVideoPopup(Clone)");
+		Assert.Contains("ButtonsOkey\n", watched);
+		Assert.Contains("goldText: \"4\"", watched);
 		Assert.Contains("earned\n      gold: \"4\"", Run("key Escape\nwait 1\nshow Canvas/GameOverPopup(Clone)"));
 	}
 
