@@ -82,6 +82,8 @@ public class BonusFifteenLevelManager : MonoBehaviour {
         }
         boardScript = GetComponent<BonusFifteenLevelBoardManager>();
         Settings.gameMode = GameModes.BonusFifteenLevel;
+        // This mode has no time levels; the flag may still be set by a time level played before.
+        LevelsManager.isTimeMod = false;
         currentLevel = BonusFifteenLevelsManager.activeLevel;
         AdSystem.instance.startBanner();
         // Must be set before InitGame, which builds the board through setupScene.

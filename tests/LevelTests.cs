@@ -79,6 +79,12 @@ public class LevelTests : GameTest
 		Run("tap " + Group(2) + "\nwait 2");
 		Assert.Null(GameObject.Find("Canvas/LevelGameOverPrefab(Clone)"));
 		Assert.Contains("levelText: \"Level 1\"", Run("wait 90\nshow Canvas/LevelGameOverPrefab(Clone)"));
+
+		// A bonus level played next buys moves with the Move boost, not seconds.
+		PlayerPrefs.SetInt("Game.bonusFifteenGameCount", 1);
+		GoldManager.increment(15);
+		Assert.Contains("moveCount: \"28\"", Run("click Canvas/LevelGameOverPrefab(Clone) Close\n" + Home + "\nclick Canvas OpenMods\nwait 1.5\nclick Canvas/CenterGroup/Mods/BonusFifteenMode PlayBonusFifteenMode\nwait 1.5\n"
+			+ "click Canvas/CenterGroup/Mask/Scroll/Content/level_1 loadLevel\nwait 2\nclick Canvas/BottomGroup/BoostGroup/Move OnMouseDown\nwait 1\nshow Canvas/CenterGroup/levelBar"));
 	}
 
 	[Fact]
