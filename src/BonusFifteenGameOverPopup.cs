@@ -29,8 +29,8 @@ public class BonusFifteenGameOverPopup : MonoBehaviour {
 
 	public void retryGame()
 	{
-		BonusFifteenManager.instance.InitGame();
 		Settings.instance.sendAnalyticsEvent("BonusFifteen","Restart","score",BonusFifteenManager.instance.score);
+		BonusFifteenManager.instance.InitGame();
 	}
 
 

@@ -114,26 +114,26 @@ public class BonusFifteenLevelBoardManager : BoardManager {
     }
 
     /// <summary>
-    /// Returns the orthogonal neighbours that hold type 7. It reads x±1 and y±1 without bounds
+    /// Returns the orthogonal neighbours that are walls (70). It reads x±1 and y±1 without bounds
     /// checks, so callers must pass an inner cell.
     /// </summary>
     public List<Vector2> checkWallBlocks(int x, int y)
     {
         List<Vector2> tempList = new List<Vector2>();
 
-        if (boardMatrix[x, y + 1] == 7)
+        if (boardMatrix[x, y + 1] == 70)
         { 
             tempList.Add(new Vector2(x, y + 1));
         }
-        if (boardMatrix[x, y - 1] == 7)
+        if (boardMatrix[x, y - 1] == 70)
         { 
             tempList.Add(new Vector2(x, y - 1));
         }
-        if (boardMatrix[x + 1, y] == 7)
+        if (boardMatrix[x + 1, y] == 70)
         { 
             tempList.Add(new Vector2(x + 1, y));
         }
-        if (boardMatrix[x - 1, y] == 7)
+        if (boardMatrix[x - 1, y] == 70)
         { 
             tempList.Add(new Vector2(x - 1, y));
         }

@@ -410,8 +410,9 @@ public class BonusFifteenLevelManager : MonoBehaviour {
 
     public int calculateLevelStar() {
         // Share of the move limit left. With limit 20, 17 moves used leaves 0.15 and gives 2
-        // stars; more than 20% left gives 3, and 10% or less gives 1.
-        float star = 1 - ((float)boardScript.moveCount / (float)BonusFifteenLevelsManager.activeLevel.moveLimit);
+        // stars; more than 20% left gives 3, and 10% or less gives 1. A level with no move limit (0)
+        // keeps them all.
+        float star = BonusFifteenLevelsManager.activeLevel.moveLimit > 0 ? 1 - ((float)boardScript.moveCount / (float)BonusFifteenLevelsManager.activeLevel.moveLimit) : 1;
         int giveStar = 0;
         if (star <= 0.1f) {
             giveStar = 1;

@@ -83,9 +83,6 @@ public class BonusFifteenRewardedContinuePopup : MonoBehaviour
 	}
 
 	public void ContinueWithRewarded () {
-		// The boost gold is credited before the ad is shown, so the player keeps it even if the
-		// video is closed early.
-		GoldManager.increment (BonusFifteenManager.instance.boost.getBoostGold (BoostType.Thunderstorm));
 		Settings.instance.sendAnalyticsEvent ("BonusFifteen", "ContinuePopup"+popupType, "rewarded",0 );
 		AdSystem.instance.ShowRewardedVideo (rewardedDisplayed, rewardedClosed);
 	}
@@ -95,6 +92,8 @@ public class BonusFifteenRewardedContinuePopup : MonoBehaviour
 	}
 
 	public void rewardedDisplayed () {
+		// A watched video pays the thunderstorm's gold as well as the continue.
+		GoldManager.increment (BonusFifteenManager.instance.boost.getBoostGold (BoostType.Thunderstorm));
 		BonusFifteenManager.instance.ContinueGame ();
 	}
 

@@ -374,6 +374,7 @@ public class MakeFifteenBoardManager : BoardManager {
         moveCount++;
 
         StartCoroutine(Settings.instance.activateGame(0.25f));
+        StartCoroutine(saveBoardState());
 
         checkGameOverAndFinishGame();
     }

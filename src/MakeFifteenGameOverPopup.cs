@@ -26,12 +26,12 @@ public class MakeFifteenGameOverPopup : MonoBehaviour {
 
 
 	/// <summary>
-	/// Restarting resets score, move count and the board through InitGame, so the restart event
-	/// sends the score read after that reset.
+	/// The restart event sends the finished game's score before InitGame resets score, move count
+	/// and the board.
 	/// </summary>
 	public void retryGame () {		
-		MakeFifteenManager.instance.InitGame ();	
 		Settings.instance.sendAnalyticsEvent("MakeFifteen", "Restart","score",MakeFifteenManager.instance.score);
+		MakeFifteenManager.instance.InitGame ();	
 	}
 
 	public void clicked2x()

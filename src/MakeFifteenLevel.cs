@@ -25,4 +25,7 @@ public class MakeFifteenLevel
 	/// instance that was stored.
 	/// </summary>
 	public Dictionary<int[], int> iced = new Dictionary<int[], int>();
+
+	// A copy for one game, which may raise its move limit without changing the stored level.
+	public MakeFifteenLevel copy() { return (MakeFifteenLevel) MemberwiseClone(); }
 }

@@ -93,10 +93,10 @@ public class MakeFifteenLevelBoardManager : BoardManager
     public List<Vector2> checkWallBlocks(int x, int y)
     {
         List<Vector2> walls = new List<Vector2>();
-        if (boardMatrix[x, y + 1] == 7) walls.Add(new Vector2(x, y + 1));
-        if (boardMatrix[x, y - 1] == 7) walls.Add(new Vector2(x, y - 1));
-        if (boardMatrix[x + 1, y] == 7) walls.Add(new Vector2(x + 1, y));
-        if (boardMatrix[x - 1, y] == 7) walls.Add(new Vector2(x - 1, y));
+        if (boardMatrix[x, y + 1] == 70) walls.Add(new Vector2(x, y + 1));
+        if (boardMatrix[x, y - 1] == 70) walls.Add(new Vector2(x, y - 1));
+        if (boardMatrix[x + 1, y] == 70) walls.Add(new Vector2(x + 1, y));
+        if (boardMatrix[x - 1, y] == 70) walls.Add(new Vector2(x - 1, y));
         return walls;
     }
 
@@ -231,7 +231,6 @@ public class MakeFifteenLevelBoardManager : BoardManager
         yield return new WaitForSeconds(0.3f);
 
         makeConnection();
-        StartCoroutine(Settings.instance.activateGame(0.2f));
 
         // Order matters: a level that is passed on its final move counts as success rather than
         // game over, and a shuffle is tried only when neither ending applies.
@@ -251,10 +250,12 @@ public class MakeFifteenLevelBoardManager : BoardManager
         {
             shakeBoard();
             yield return new WaitForSeconds(0.1f);
-            StartCoroutine(shuffleBoard());
+            // Waits for the shuffle, so the board takes taps again only once it is playable.
+            yield return StartCoroutine(shuffleBoard());
             Api.instance.saveModLevelFail("MakeFifteenLevel", "2", MakeFifteenLevelsManager.activeLevel.level, (MakeFifteenLevelsManager.activeLevel.moveLimit - moveCount).ToString());
             Settings.instance.sendAnalyticsEvent("Levels", "MakeFifteenLevel_" + MakeFifteenLevelsManager.activeLevel.level, "Shuffle", 0L);
         }
+        StartCoroutine(Settings.instance.activateGame(0.2f));
     }
 
     public bool checkMoveCountReached()
@@ -726,12 +727,11 @@ public class MakeFifteenLevelBoardManager : BoardManager
         boardFix();
         yield return new WaitForSeconds(0.25f);
 
-        // When the shuffle still leaves no moves, the shuffle runs again. Each nested run also
-        // ends with this loop and makeConnection.
+        // When the shuffle still leaves no moves, the shuffle runs again, each time waiting for the
+        // shuffle it starts.
         while (checkShuffle())
         {
-            StartCoroutine(shuffleBoard());
-            yield return new WaitForSeconds(0.35f);
+            yield return StartCoroutine(shuffleBoard());
         }
         makeConnection();
     }

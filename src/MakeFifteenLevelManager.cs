@@ -88,6 +88,8 @@ public class MakeFifteenLevelManager : MonoBehaviour
 		}
 		boardScript = GetComponent<MakeFifteenLevelBoardManager> ();
 		Settings.gameMode = GameModes.MakeFifteenLevel;
+		// This mode has no time levels; the flag may still be set by a time level played before.
+		LevelsManager.isTimeMod = false;
 		currentLevel = MakeFifteenLevelsManager.activeLevel;
 
 		AdSystem.instance.startBanner();
@@ -131,6 +133,9 @@ public class MakeFifteenLevelManager : MonoBehaviour
 
 	public void InitGame()
 	{
+		// Each game plays on its own copy of the stored level, so extra moves bought in one game
+		// do not carry over to a retry or a later play.
+		currentLevel = MakeFifteenLevelsManager.activeLevel = MakeFifteenLevelsManager.getLevel(currentLevel.level).copy();
 		updateGoldText ();
 
 		// Counted before ads are checked. A count of 1 therefore marks the very first game, which
@@ -452,8 +457,8 @@ public class MakeFifteenLevelManager : MonoBehaviour
 	public int calculateLevelStar()
 	{
 		// Rate is the share of the move limit left. With limit 20: 19 moves gives 0.05 → 1 star,
-		// 17 gives 0.15 → 2, and 10 gives 0.5 → 3.
-		float rate = 1 - (float) boardScript.moveCount / (float) MakeFifteenLevelsManager.activeLevel.moveLimit;
+		// 17 gives 0.15 → 2, and 10 gives 0.5 → 3. A level with no move limit (0) keeps them all.
+		float rate = MakeFifteenLevelsManager.activeLevel.moveLimit > 0 ? 1 - (float) boardScript.moveCount / (float) MakeFifteenLevelsManager.activeLevel.moveLimit : 1;
 
 		int star = 0;
 

@@ -64,9 +64,10 @@ public class MakeFifteenLevelsManager : MonoBehaviour
 		// Waits 0.2 seconds before filling the blocks, giving the scroll view time to set up.
 		yield return new WaitForSeconds (0.2f);
 		int reachedLevel = getFinishedLevel () + 1;
-		// The page index is one past the next unfinished level, e.g. 4 finished levels gives
-		// reachedLevel 5 and page 6.
-		gotoPage (reachedLevel+1);
+		// Pages count from 0, one a level: the next unfinished level's page is shown, e.g. 4
+		// finished levels gives reachedLevel 5 and page 4, or the last page once every level is
+		// finished.
+		gotoPage (Mathf.Min (reachedLevel, levels.Count) - 1);
 		// Only finished levels show their number and stars. The next level is marked as current,
 		// and later blocks are left as they were made.
 		for (int i = 1; i <= (reachedLevel-1); i++) {

@@ -101,8 +101,6 @@ public class MakeFifteenRewardedContinuePopup : MonoBehaviour
     //Popup kapatılıyor ve Reklam ile devam ediliyor
     public void ContinueWithRewarded()
     {
-		GoldManager.increment (MakeFifteenManager.instance.boost.getBoostGold(BoostType.Thunderstorm));
-
 		Settings.instance.sendAnalyticsEvent("MakeFifteen", "ContinuePopup"+popupType, "rewarded", 0);
 		AdSystem.instance.ShowRewardedVideo (new RewardedCallback (rewardedDisplayed), new RewardedCloseCallback (rewardedClosed));	//Ödüllü reklamı baslat
     }
@@ -112,6 +110,8 @@ public class MakeFifteenRewardedContinuePopup : MonoBehaviour
 	}
 
 	public void rewardedDisplayed() {
+		// A watched video pays the thunderstorm's gold as well as the continue.
+		GoldManager.increment (MakeFifteenManager.instance.boost.getBoostGold(BoostType.Thunderstorm));
 		MakeFifteenManager.instance.ContinueGame();	// Devam et
 	}
 

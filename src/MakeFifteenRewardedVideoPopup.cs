@@ -22,9 +22,9 @@ public class MakeFifteenRewardedVideoPopup : MonoBehaviour
         buttonsYesNo.SetActive (true);
         buttonsOkey.SetActive (false);
 
-        // BackButton closed
+        // The back button is treated like pressing OK once the video was watched, and like No before.
         GetComponent<Popup>().onBackButtonCallback += () => {
-        	clickedNo();
+        	if (MakeFifteenManager.rewardedWatched) clickedOkey(); else clickedNo();
         };
     }
 
@@ -46,7 +46,10 @@ public class MakeFifteenRewardedVideoPopup : MonoBehaviour
 		infoText.text = Lang.instance.getKey("thank_you");
 		buttonsYesNo.SetActive (false);
 		buttonsOkey.SetActive (true);		
-		StartCoroutine(Settings.instance.incrementText(goldText, int.Parse(goldText.text), int.Parse(goldText.text)*2, 1));
+		// Stops the count-up from Start if it still runs, and counts up from the offered gold to
+		// twice its value.
+		StopAllCoroutines ();
+		StartCoroutine(Settings.instance.incrementText(goldText, MakeFifteenManager.instance.calculateGold(), MakeFifteenManager.instance.calculateGold()*2, 1));
 	}
 
 	public void rewardedClosed() {

@@ -90,6 +90,7 @@ public class BonusFifteenTests : GameTest
 		Assert.Equal(0, PlayerPrefs.GetInt("Game.BonusFifteenLastThunderstormGold"));
 		await AssertSharedBoardIs(board, 36);
 		Assert.Contains("score: \"0\"", Run("click Canvas/GameOverPopup(Clone) retryGame+Close\nwait 2\nshow Canvas/CenterGroup/ScoreGroup"));
+		Assert.Equal("event BonusFifteen/Restart/score/" + score, GoogleAnalyticsV4.hits.FindLast(h => h.Contains("/Restart/")));
 		TapGroup(board);
 		Run("click Canvas/CenterGroup/Buttons/RetryButton OnMouseDown\nwait 2");
 		Assert.Equal(0, PlayerPrefs.GetInt("Game.BonusFifteenLastThunderstormGold"));
@@ -295,5 +296,8 @@ public class BonusFifteenTests : GameTest
 		Assert.Contains("gold: \"1\"", Run("show Canvas/LevelPassedPrefab(Clone)"));
 		Assert.Equal(3, BonusFifteenLevelsManager.getFinishedLevelStar(2));
 		Assert.Equal(2, BonusFifteenLevelsManager.getFinishedLevel());
+		// A level with no move limit (0) keeps all its stars.
+		BonusFifteenLevelsManager.activeLevel.moveLimit = 0;
+		Assert.Equal(3, BonusFifteenLevelManager.instance.calculateLevelStar());
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using SimpleJSON;
 using UnityEngine;
@@ -50,6 +51,8 @@ public class MakeFifteenTests : GameTest
 		Boot();
 		string list = Run("wait 6\n" + ToList + "\nshow Canvas");
 		Assert.Contains("LockedGroup\n    Text: \"Finish more levels to unlock\"", list);
+		// The list opens at the first level's page, counted from 0.
+		Assert.Equal(0, GameObject.Find("Canvas/CenterGroup/Mask/Scroll").GetComponent<ScrollSnapRect>().page);
 		Run("click LevelsManager PlayEndlessMode\nwait 2");
 		Assert.Equal("MakeFifteen", SceneManager.GetActiveScene().name);
 		Assert.Contains("Tap two same blocks to merge them", Run("show Canvas/BottomGroup/makeFifteenTutorialText"));
@@ -81,6 +84,7 @@ public class MakeFifteenTests : GameTest
 
 		Run("click Canvas/GameOverPopup(Clone) retryGame+Close\nwait 2");
 		Assert.Contains("score: \"0\"", Run("show Canvas/CenterGroup/ScoreGroup"));
+		Assert.Equal("event MakeFifteen/Restart/score/" + score, GoogleAnalyticsV4.hits.FindLast(h => h.Contains("/Restart/")));
 		Run("click Canvas/BottomGroup/BoostGroup/Thunderstorm OnMouseDown\nwait 1\ntap 3 3\nwait 2");
 		Assert.Equal(earned - 5, GoldManager.count());
 		Assert.Contains("goldText: \"30\"", Run("show Canvas/BottomGroup/BoostGroup"));
@@ -99,6 +103,8 @@ public class MakeFifteenTests : GameTest
 		Boot();
 		Run("wait 6");
 		PlayerPrefs.SetInt("Game.makeFifteenGameCount", 1);
+		// As a time level of the level game played before leaves it: this mode has no time levels.
+		LevelsManager.isTimeMod = true;
 		Run(ToList + "\nclick Canvas/CenterGroup/Mask/Scroll/Content/level_1 loadLevel\nwait 2\nclick Canvas/GiftPopup(Clone) Close");
 		Assert.Equal("MakeFifteenLevel", SceneManager.GetActiveScene().name);
 		Assert.Contains("goal1\n      Text: \"3\"\n  levelText: \"Level 1\"\n  moveGroup\n    moveCount: \"20\"", Run("show Canvas/CenterGroup/levelBar"));
@@ -133,9 +139,11 @@ public class MakeFifteenTests : GameTest
 		Assert.Contains("moveCount: \"3\"", Run("click Canvas/BottomGroup/BoostGroup/Move OnMouseDown\nwait 1\nshow Canvas/CenterGroup/levelBar"));
 		Assert.Equal(gold, GoldManager.count());
 
+		// The retry starts from the level's own single move.
 		Run("click Canvas/CenterGroup/Buttons/RetryButton OnMouseDown\nwait 2");
 		Assert.Equal(0, B.moveCount);
 		Assert.Contains("score: \"0\"", Run("show Canvas/CenterGroup/ScoreGroup"));
+		Assert.Contains("moveCount: \"1\"", Run("show Canvas/CenterGroup/levelBar"));
 		Assert.Equal(1, MakeFifteenLevelsManager.getFinishedLevel());
 	}
 
@@ -205,8 +213,10 @@ public class MakeFifteenTests : GameTest
 		Assert.Equal(0, GoldManager.count());
 		Assert.InRange(B.boardMatrix[4, 5], 1, 4);
 		Assert.Contains("goldText: \"30\"", Run("show Canvas/BottomGroup/BoostGroup"));
+		// Saved with the board.
+		Assert.Matches("\\|4;5;\\d+;" + B.boardMatrix[4, 5] + "\\|", Run("wait 0.5") + PlayerPrefs.GetString("Game.boardTextForMakeFifteen"));
 		// Still stuck, and 0 gold can't pay 30: no question, the game ends with the video offer.
-		Run("wait 4");
+		Run("wait 3.5");
 		Assert.Null(GameObject.Find("Canvas/RewardedContinuePopup(Clone)"));
 		Assert.Contains("Watch a video to get 6 gold", Run("show Canvas/RewardedVideoPopup(Clone)"));
 		string over = Run("click Canvas/RewardedVideoPopup(Clone) clickedNo\nwait 1\nshow Canvas/GameOverPopup(Clone)");
@@ -242,7 +252,57 @@ public class MakeFifteenTests : GameTest
 		Assert.True(board.checkMoveCountReached());
 		board.moveCount = 19;
 		Assert.False(board.checkMoveCountReached());
+		// A level with no move limit (0) never runs out, and keeps all its stars.
 		MakeFifteenLevelsManager.activeLevel.moveLimit = 0;
 		Assert.False(board.checkMoveCountReached());
+		Assert.Equal(3, manager.calculateLevelStar());
+	}
+
+	[Fact]
+	public void AMoveThatLeavesNoGroupKeepsTheBoardUntilTheShuffleMakesOne()
+	{
+		Boot();
+		Run("wait 6");
+		MakeFifteenLevelsManager.levels[9] = MakeFifteenLevelsManager.activeLevel = new MakeFifteenLevel { level = 9, goal1 = 12, moveLimit = 20 };
+		Run("scene MakeFifteenLevel\nwait 1");
+		MakeFifteenLevelBoardManager board = MakeFifteenLevelManager.instance.boardScript;
+		// 5s to 8s, which a shuffle leaves in place, part the few low blocks; only 8s fall in.
+		string[] rows = { "675675", "554756", "765167", "556575", "165636", "156727" };
+		for (int x = 1; x <= 6; x++)
+			for (int y = 1; y <= 6; y++)
+			{
+				UnityEngine.Object.Destroy(board.getBlockObject(x, y));
+				board.createBlock(x, y, rows[6 - y][x - 1] - '0');
+			}
+		Settings.type1PercentageMakeFifteenGame = Settings.type2PercentageMakeFifteenGame = Settings.type3PercentageMakeFifteenGame = 0;
+		Settings.type8PercentageMakeFifteenGame = 1;
+		Run("wait 1");
+
+		// The 1s make a 2 and no two like blocks touch: the low blocks are shuffled until the two 2s
+		// meet, and the board takes taps again only then (at 25 frames a second).
+		Run("tap 1 1");
+		for (int i = 0; i < 2000 && Settings.isGameBusy; i++) Engine.Frame(0.04f);
+		Assert.False(board.checkGameOver());
+		Func<string> matrix = () => string.Concat(Enumerable.Range(0, 36).Select(c => board.boardMatrix[c / 6 + 1, c % 6 + 1]));
+		string shuffled = matrix();
+		Engine.Run(2, 0.04f);
+		Assert.Equal(shuffled, matrix());
+	}
+
+	[Fact]
+	public void AVideoWatchedAtTheEndDoublesTheGoldAlsoWhenTheBackKeyClosesIt()
+	{
+		Endless("12121\n21212\n12121\n21212\n12122", 7, 15, 0);
+		int[,] stuck = new int[9, 9];
+		for (int x = 1; x <= 5; x++)
+			for (int y = 1; y <= 5; y++) stuck[x, y] = 1 + (x + y) % 2;
+		B.boardMatrix = stuck;
+		MakeFifteenManager.instance.boardScript.checkGameOverAndFinishGame();
+		for (int i = 0; i < 100 && GameObject.Find("Canvas/RewardedVideoPopup(Clone)") == null; i++) Run("wait 0.05");
+
+		// Watched as soon as it is offered (6 gold for 7), before the offer has counted up; then the back key.
+		Assert.Contains("goldText: \"12\"", Run("click Canvas/RewardedVideoPopup(Clone) clickedYes\nwait 1.5\nshow Canvas/RewardedVideoPopup(Clone)"));
+		Assert.Contains("gold: \"12\"\n    score: \"7\"", Run("key Escape\nwait 1\nshow Canvas/GameOverPopup(Clone)"));
+		Assert.Equal(12, GoldManager.count());
 	}
 }
