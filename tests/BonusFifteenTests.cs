@@ -155,13 +155,7 @@ public class BonusFifteenTests : GameTest
 		Run("scene BonusFifteenLevel\nwait 1");
 		BonusFifteenLevelBoardManager board = BonusFifteenLevelManager.instance.boardScript;
 		// 5s and 6s, which a shuffle leaves in place, part the few low blocks; only 7s fall in.
-		string[] rows = { "656165", "565656", "656525", "165656", "156565", "121656" };
-		for (int x = 1; x <= 6; x++)
-			for (int y = 1; y <= 6; y++)
-			{
-				Object.Destroy(board.getBlockObject(x, y));
-				board.createBlock(x, y, rows[6 - y][x - 1] - '0');
-			}
+		Place(board, (x, y, type) => board.createBlock(x, y, type), "656165", "565656", "656525", "165656", "156565", "121656");
 		Settings.type1PercentageBonusFifteenGame = Settings.type2PercentageBonusFifteenGame = Settings.type3PercentageBonusFifteenGame = Settings.type6PercentageBonusFifteenGame = 0;
 		Settings.type7PercentageBonusFifteenGame = 1;
 		Run("wait 1");
@@ -171,9 +165,9 @@ public class BonusFifteenTests : GameTest
 		Run("tap 1 1");
 		for (int i = 0; i < 500 && Settings.isGameBusy; i++) Engine.Frame(0.04f);
 		Assert.False(board.checkGameOver());
-		string shuffled = string.Join("/", Enumerable.Range(1, 6).Select(y => Row(board.boardMatrix, y)));
+		string shuffled = Cells(board);
 		Engine.Run(2, 0.04f);
-		Assert.Equal(shuffled, string.Join("/", Enumerable.Range(1, 6).Select(y => Row(board.boardMatrix, y))));
+		Assert.Equal(shuffled, Cells(board));
 	}
 
 	[Fact]
@@ -183,10 +177,7 @@ public class BonusFifteenTests : GameTest
 		PlayerPrefs.SetInt("Game.bonusFifteenGameCount", 2);
 		BonusFifteenManager.instance.updateScore(250);
 		int gold = GoldManager.count(), offered = BonusFifteenManager.instance.calculateGold();
-		int[,] stuck = new int[9, 9];
-		for (int x = 1; x <= 6; x++)
-			for (int y = 1; y <= 6; y++) stuck[x, y] = 1 + (x + y) % 2;
-		board.boardMatrix = stuck;
+		board.boardMatrix = Checkerboard(6);
 		board.checkGameOverAndFinishGame();
 		for (int i = 0; i < 100 && GameObject.Find("Canvas/RewardedVideoPopup(Clone)") == null; i++) Run("wait 0.05");
 
@@ -236,9 +227,7 @@ public class BonusFifteenTests : GameTest
 	{
 		BonusFifteenBoardManager board = Endless(Edges);
 		int[,] playable = (int[,])board.boardMatrix.Clone();
-		int[,] stuck = new int[9, 9];
-		for (int x = 1; x <= 6; x++)
-			for (int y = 1; y <= 6; y++) stuck[x, y] = 1 + (x + y) % 2;
+		int[,] stuck = Checkerboard(6);
 		GoldManager.increment(20 - GoldManager.count());
 		board.boardMatrix = stuck;
 		board.checkGameOverAndFinishGame();

@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -93,21 +92,15 @@ public class LevelTests : GameTest
 		Boot();
 		Level("Mod1_Easy");
 		// 5s stay in place; the six others are shuffled until the three 2s fill the bottom left corner.
-		string[] rows = { "555553", "555555", "525555", "555525", "155555", "215555" };
-		for (int x = 1; x <= 6; x++)
-			for (int y = 1; y <= 6; y++)
-			{
-				Object.Destroy(B.getBlockObject(x, y));
-				B.createBlock(x, y, rows[6 - y][x - 1] - '0');
-			}
+		Place(B, (x, y, type) => B.createBlock(x, y, type), "555553", "555555", "525555", "555525", "155555", "215555");
 		Run("wait 1");
 		bool done = false;
 		B.StartCoroutine(Shuffled(() => done = true));
 		for (int i = 0; i < 5000 && !done; i++) Engine.Frame(0.04f);
 		Assert.False(B.checkShuffle());
-		string shuffled = string.Join("", Enumerable.Range(0, 36).Select(c => B.boardMatrix[c / 6 + 1, c % 6 + 1]));
+		string shuffled = Cells(B);
 		Engine.Run(2, 0.04f);
-		Assert.Equal(shuffled, string.Join("", Enumerable.Range(0, 36).Select(c => B.boardMatrix[c / 6 + 1, c % 6 + 1])));
+		Assert.Equal(shuffled, Cells(B));
 	}
 
 	static System.Collections.IEnumerator Shuffled(System.Action then)

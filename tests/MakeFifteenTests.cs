@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
 using SimpleJSON;
 using UnityEngine;
@@ -267,13 +266,7 @@ public class MakeFifteenTests : GameTest
 		Run("scene MakeFifteenLevel\nwait 1");
 		MakeFifteenLevelBoardManager board = MakeFifteenLevelManager.instance.boardScript;
 		// 5s to 8s, which a shuffle leaves in place, part the few low blocks; only 8s fall in.
-		string[] rows = { "675675", "554756", "765167", "556575", "165636", "156727" };
-		for (int x = 1; x <= 6; x++)
-			for (int y = 1; y <= 6; y++)
-			{
-				UnityEngine.Object.Destroy(board.getBlockObject(x, y));
-				board.createBlock(x, y, rows[6 - y][x - 1] - '0');
-			}
+		Place(board, (x, y, type) => board.createBlock(x, y, type), "675675", "554756", "765167", "556575", "165636", "156727");
 		Settings.type1PercentageMakeFifteenGame = Settings.type2PercentageMakeFifteenGame = Settings.type3PercentageMakeFifteenGame = 0;
 		Settings.type8PercentageMakeFifteenGame = 1;
 		Run("wait 1");
@@ -283,20 +276,16 @@ public class MakeFifteenTests : GameTest
 		Run("tap 1 1");
 		for (int i = 0; i < 2000 && Settings.isGameBusy; i++) Engine.Frame(0.04f);
 		Assert.False(board.checkGameOver());
-		Func<string> matrix = () => string.Concat(Enumerable.Range(0, 36).Select(c => board.boardMatrix[c / 6 + 1, c % 6 + 1]));
-		string shuffled = matrix();
+		string shuffled = Cells(board);
 		Engine.Run(2, 0.04f);
-		Assert.Equal(shuffled, matrix());
+		Assert.Equal(shuffled, Cells(board));
 	}
 
 	[Fact]
 	public void AVideoWatchedAtTheEndDoublesTheGoldAlsoWhenTheBackKeyClosesIt()
 	{
 		Endless("12121\n21212\n12121\n21212\n12122", 7, 15, 0);
-		int[,] stuck = new int[9, 9];
-		for (int x = 1; x <= 5; x++)
-			for (int y = 1; y <= 5; y++) stuck[x, y] = 1 + (x + y) % 2;
-		B.boardMatrix = stuck;
+		B.boardMatrix = Checkerboard(5);
 		MakeFifteenManager.instance.boardScript.checkGameOverAndFinishGame();
 		for (int i = 0; i < 100 && GameObject.Find("Canvas/RewardedVideoPopup(Clone)") == null; i++) Run("wait 0.05");
 

@@ -85,6 +85,35 @@ public abstract class GameTest
 		return string.Join("|", cells);
 	}
 
+	// Replaces a board's blocks by new ones of the given types, rows top first; create is the board's own createBlock.
+	protected static void Place(BoardManager board, Action<int, int, int> create, params string[] rows)
+	{
+		for (int x = 1; x <= rows[0].Length; x++)
+			for (int y = 1; y <= rows.Length; y++)
+			{
+				UnityEngine.Object.Destroy(board.getBlockObject(x, y));
+				create(x, y, rows[rows.Length - y][x - 1] - '0');
+			}
+	}
+
+	// The board's types, rows from the bottom, split by "/".
+	protected static string Cells(BoardManager board)
+	{
+		string s = "";
+		for (int y = 1; y <= Settings.rows; y++, s += "/")
+			for (int x = 1; x <= Settings.columns; x++) s += board.boardMatrix[x, y];
+		return s;
+	}
+
+	// A size x size board of 1s and 2s where no two like blocks touch: no group, whatever the minimum.
+	protected static int[,] Checkerboard(int size)
+	{
+		int[,] stuck = new int[9, 9];
+		for (int x = 1; x <= size; x++)
+			for (int y = 1; y <= size; y++) stuck[x, y] = 1 + (x + y) % 2;
+		return stuck;
+	}
+
 	// A board manager on a scene object, with the "Board" holder its Awake looks for.
 	protected static T Board<T>(string rows) where T : BoardManager, new()
 	{
