@@ -74,7 +74,7 @@ public class AdSystem : MonoBehaviour, IInterstitialAdListener, IRewardedVideoAd
 		// AppLovin is left out of Appodeal's mediation because this class drives AppLovin through
 		// its own SDK below.
 		Appodeal.disableNetwork("applovin");
-		Appodeal.initialize(appKey, (int)(Appodeal.INTERSTITIAL | Appodeal.BANNER | Appodeal.REWARDED_VIDEO));	
+		Appodeal.initialize(appKey, Appodeal.INTERSTITIAL | Appodeal.BANNER | Appodeal.REWARDED_VIDEO);	
 		Appodeal.disableLocationPermissionCheck();
 		Appodeal.setInterstitialCallbacks(this);
 		Appodeal.setRewardedVideoCallbacks(this);

@@ -453,7 +453,7 @@ public class BoardManager : MonoBehaviour
 		int increment = to - from;
 		int endNumber = to;
 		// Steps are a tenth of the range, rounded up; for 3 to 25, step is 3.
-		int step = Mathf.CeilToInt(increment / (float)10);
+		int step = Mathf.CeilToInt(increment / 10f);
 		int length = Mathf.CeilToInt(((float)to - (float)from) / step);
 
 		if (blockManager != null)

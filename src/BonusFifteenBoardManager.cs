@@ -382,7 +382,7 @@ public class BonusFifteenBoardManager : BoardManager
                 GameObject.Destroy(child.gameObject);
         }
 
-        (GameObject.Find("Canvas/CenterGroup/BoardHighlight/fingerGroup").transform as RectTransform).DOLocalMove(new Vector3(-1000.0f, -1000.0f), 0.4f);
+        GameObject.Find("Canvas/CenterGroup/BoardHighlight/fingerGroup").transform.DOLocalMove(new Vector3(-1000.0f, -1000.0f), 0.4f);
     }
 
     /// <summary>
@@ -543,7 +543,7 @@ public class BonusFifteenBoardManager : BoardManager
         bonusCount                                        = 0;
 
         if (BonusFifteenManager.tutorialMode && PlayerPrefs.GetInt("BonusFifteenTutorialMode") == 1) {
-            (GameObject.Find("Canvas/BottomGroup/bonusFifteenTutorialText").transform as RectTransform).DOLocalMoveX(0f, 0.5f);
+            GameObject.Find("Canvas/BottomGroup/bonusFifteenTutorialText").transform.DOLocalMoveX(0f, 0.5f);
             SetTutorialText(Lang.instance.getKey("bonusFifteen_tutorial_step1"), ThemeManager.theme.M7, ThemeManager.theme.A2, true);
         }
     }
@@ -612,7 +612,7 @@ public class BonusFifteenBoardManager : BoardManager
 	        return;
         }
         GameObject.Find("Canvas/CenterGroup/BoardHighlight/fingerGroup").transform.SetAsLastSibling();
-        (GameObject.Find("Canvas/CenterGroup/BoardHighlight/fingerGroup").transform as RectTransform).DOLocalMove(new Vector3(x * blockSize, y * blockSize), 0.4f);
+        GameObject.Find("Canvas/CenterGroup/BoardHighlight/fingerGroup").transform.DOLocalMove(new Vector3(x * blockSize, y * blockSize), 0.4f);
     }
 
     public void SetTutorialText(string message, Color32 color, Color32 background, bool animated = true)
@@ -622,10 +622,10 @@ public class BonusFifteenBoardManager : BoardManager
         (GameObject.Find("Canvas/BottomGroup/bonusFifteenTutorialText/Image").GetComponent<Image>()).DOColor(background, 0.3f);
 
         if (animated) {
-            (GameObject.Find("Canvas/BottomGroup/bonusFifteenTutorialText/Text").transform as RectTransform).DOLocalMoveX(1500f, 0.2f).OnComplete(() => {
-                (GameObject.Find("Canvas/BottomGroup/bonusFifteenTutorialText/Text").transform as RectTransform).localPosition = new Vector3(-1500.0f, 0f);
+            GameObject.Find("Canvas/BottomGroup/bonusFifteenTutorialText/Text").transform.DOLocalMoveX(1500f, 0.2f).OnComplete(() => {
+                GameObject.Find("Canvas/BottomGroup/bonusFifteenTutorialText/Text").transform.localPosition = new Vector3(-1500.0f, 0f);
                 (GameObject.Find("Canvas/BottomGroup/bonusFifteenTutorialText/Text").GetComponent<Text>()).text = message;
-                (GameObject.Find("Canvas/BottomGroup/bonusFifteenTutorialText/Text").transform as RectTransform).DOLocalMoveX(116f, 0.3f);
+                GameObject.Find("Canvas/BottomGroup/bonusFifteenTutorialText/Text").transform.DOLocalMoveX(116f, 0.3f);
             });
         } else {
             (GameObject.Find("Canvas/BottomGroup/bonusFifteenTutorialText/Text").GetComponent<Text>()).text = message;

@@ -1227,7 +1227,7 @@ public class BonusFifteenLevelBoardManager : BoardManager {
         float newBlockPositionY = y * blockSize;
 
         // Spawns two rows above the target cell and slides down, so new blocks appear to drop in.
-        GameObject newBlock = (GameObject)Instantiate(block, new Vector3(newBlockPositionX, blockSize * (y+2), 0), Quaternion.identity);
+        GameObject newBlock = Instantiate(block, new Vector3(newBlockPositionX, blockSize * (y+2), 0), Quaternion.identity);
 
         newBlock.name = "block_"+x+y;
         newBlock.transform.position = new Vector3(newBlockPositionX, blockSize * (y+2), 0);

@@ -315,7 +315,7 @@ public class BonusFifteenLevelManager : MonoBehaviour {
         // sets.
         if (type > 0) {
             GameObject block;
-            block = Instantiate(levelBlock, new Vector3(0f, 0f, 0f), Quaternion.identity) as GameObject;
+            block = Instantiate(levelBlock, new Vector3(0f, 0f, 0f), Quaternion.identity);
             // The tag carries the block type so the theme can colour it like a board tile of the
             // same value.
             block.tag = "M" + type.ToString();

@@ -50,7 +50,7 @@ public class BonusFifteenLevelsManager : MonoBehaviour{
 	        int levelno=entry.Key;
 	        BonusFifteenLevel level=entry.Value;
 
-			GameObject levelBlock= Instantiate(levelsBlock, new Vector3(0,0,0), Quaternion.identity) as GameObject;
+			GameObject levelBlock= Instantiate(levelsBlock, new Vector3(0,0,0), Quaternion.identity);
 			levelBlock.name="level_"+levelno;
 			levelBlock.transform.SetParent(levelContent.transform,false);
 			levelsObject.Add(levelno,levelBlock);

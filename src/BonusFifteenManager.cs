@@ -400,7 +400,7 @@ public class BonusFifteenManager : MonoBehaviour {
 		}
 		else
 		{//for 0
-			gold = ((float)score/1000f)*10;
+			gold = (score/1000f)*10;
 		}
 
 		return Mathf.CeilToInt(gold);

@@ -285,7 +285,7 @@ public class EndlessManager : MonoBehaviour {
 		} else if(percentage < 1){
 			percentage = 1;
 		}
-		return (int)Mathf.RoundToInt(percentage);
+		return Mathf.RoundToInt(percentage);
 	}
 	public int calculateGold(){
 		float earnedGold = 0;
@@ -296,7 +296,7 @@ public class EndlessManager : MonoBehaviour {
 		} else if (score > 1000) {
 			earnedGold = 10+ ((score - 1000f) / 500f)* 1;
 		} else {
-			earnedGold = (((float)score) / 1000f)* 10;
+			earnedGold = (score / 1000f)* 10;
 		}
 		// Ceil means any positive score earns at least 1 gold; a score of 0 earns 0.
 		return (int)Mathf.Ceil(earnedGold);

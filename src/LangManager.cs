@@ -67,9 +67,9 @@ public class LangManager : MonoBehaviour
             {
                 JSONNode theLang = json["data"][i];
 
-                string name = theLang["name"].Value.ToString();
-                string icon = theLang["icon"].Value.ToString();
-                string lang = theLang["lang"].Value.ToString();
+                string name = theLang["name"].Value;
+                string icon = theLang["icon"].Value;
+                string lang = theLang["lang"].Value;
 
                 addLangItem(icon, name, lang);
             }
@@ -79,7 +79,7 @@ public class LangManager : MonoBehaviour
     private void addLangItem(string icon, string name, string lang)
     {
         //Creates list item
-        GameObject aItem = Instantiate(item) as GameObject;
+        GameObject aItem = Instantiate(item);
         aItem.name = "item_" + lang;
 
         //Sets the language of the change button

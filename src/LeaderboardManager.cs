@@ -74,7 +74,7 @@ public class LeaderboardManager : MonoBehaviour
 			{
 				JSONNode scoreItem = data["data"]["list"][i];
 				int rank = scoreItem["rank"].AsInt;
-				string name = scoreItem["name"].Value.ToString();
+				string name = scoreItem["name"].Value;
 				int score = scoreItem["score"].AsInt;
 
 				addLeaderBoardItem(rank, name, score);
@@ -85,7 +85,7 @@ public class LeaderboardManager : MonoBehaviour
 			JSONNode own = data["data"]["own"];
 			if (own != null) {
 				int rank = own ["rank"].AsInt;
-				string name = own ["name"].Value.ToString();
+				string name = own ["name"].Value;
 				int score = own ["score"].AsInt;
 				setOwnItem (rank, name, score);
 			}
@@ -125,7 +125,7 @@ public class LeaderboardManager : MonoBehaviour
 			{
 				JSONNode scoreItem = data["data"]["list"][i];
 				int rank = scoreItem["rank"].AsInt;
-				string name = scoreItem["name"].Value.ToString();
+				string name = scoreItem["name"].Value;
 				int score = scoreItem["score"].AsInt;
 
 				addLeaderBoardItem(rank, name, score);
@@ -134,7 +134,7 @@ public class LeaderboardManager : MonoBehaviour
 			JSONNode own = data["data"]["own"];
 			if (own != null) {
 				int rank = own ["rank"].AsInt;
-				string name = own ["name"].Value.ToString();
+				string name = own ["name"].Value;
 				int score = own ["score"].AsInt;
 				setOwnItem (rank, name, score);
 			}
@@ -174,7 +174,7 @@ public class LeaderboardManager : MonoBehaviour
 			{
 				JSONNode scoreItem = data["data"]["list"][i];
 				int rank = scoreItem["rank"].AsInt;
-				string name = scoreItem["name"].Value.ToString();
+				string name = scoreItem["name"].Value;
 				int score = scoreItem["score"].AsInt;
 
 				addLeaderBoardItem(rank, name, score);
@@ -184,7 +184,7 @@ public class LeaderboardManager : MonoBehaviour
 			JSONNode own = data["data"]["own"];
 			if (own != null) {
 				int rank = own ["rank"].AsInt;
-				string name = own ["name"].Value.ToString();
+				string name = own ["name"].Value;
 				int score = own ["score"].AsInt;
 				setOwnItem (rank, name, score);
 			}
@@ -269,7 +269,7 @@ public class LeaderboardManager : MonoBehaviour
 			{
 				JSONNode scoreItem = data["data"]["list"][i];
 				int rank = scoreItem["rank"].AsInt;
-				string name = scoreItem["name"].Value.ToString();
+				string name = scoreItem["name"].Value;
 				int score = scoreItem["score"].AsInt;
 
 				addLeaderBoardItem(rank, name, score);
@@ -278,7 +278,7 @@ public class LeaderboardManager : MonoBehaviour
 			JSONNode own = data["data"]["own"];
 			if (own != null) {
 				int rank = own ["rank"].AsInt;
-				string name = own ["name"].Value.ToString();
+				string name = own ["name"].Value;
 				int score = own ["score"].AsInt;
 				setOwnItem (rank, name, score);
 			}
@@ -317,7 +317,7 @@ public class LeaderboardManager : MonoBehaviour
 			{
 				JSONNode scoreItem = data["data"]["list"][i];
 				int rank = scoreItem["rank"].AsInt;
-				string name = scoreItem["name"].Value.ToString();
+				string name = scoreItem["name"].Value;
 				int score = scoreItem["score"].AsInt;
 
 				addLeaderBoardItem(rank, name, score);
@@ -326,7 +326,7 @@ public class LeaderboardManager : MonoBehaviour
 			JSONNode own = data["data"]["own"];
 			if (own != null) {
 				int rank = own ["rank"].AsInt;
-				string name = own ["name"].Value.ToString();
+				string name = own ["name"].Value;
 				int score = own ["score"].AsInt;
 				setOwnItem (rank, name, score);
 			}
@@ -341,7 +341,7 @@ public class LeaderboardManager : MonoBehaviour
 	/// Rows keep the server order, since each new one is appended as the last child of Content.
 	/// </summary>
 	void addLeaderBoardItem(int rank, string name, int score){
-		GameObject go = (GameObject)Instantiate(item);
+		GameObject go = Instantiate(item);
 		go.name = "item_" + rank.ToString();
 		// "n0" groups digits by the current culture without decimals, e.g. 12345 shows as
 		// "12,345".

@@ -1102,7 +1102,7 @@ return false;
         float yNew = y * BoardManager.blockSize;
         GameObject newBlock = null;
 		// Spawns two cells above the target and tweens down, so new blocks appear to drop in.
-		newBlock = (GameObject) Instantiate(blockObject, new Vector3(xNew, BoardManager.blockSize * (y + 2), 0), Quaternion.identity);
+		newBlock = Instantiate(blockObject, new Vector3(xNew, BoardManager.blockSize * (y + 2), 0), Quaternion.identity);
         newBlock.name = "block_" + x + y;
         newBlock.transform.position = new Vector3(xNew, BoardManager.blockSize * (y + 2), 0);
         newBlock.transform.SetParent(boardHolder, false);

@@ -359,7 +359,7 @@ public class LevelManager : MonoBehaviour
         if (value > 0)
         {
             GameObject levelBlock = (GameObject)this.GetType().GetField("levelBlock"+type).GetValue(this);
-            GameObject newObject = (GameObject)Instantiate(levelBlock, new Vector3(0, 0, 0), Quaternion.identity);
+            GameObject newObject = Instantiate(levelBlock, new Vector3(0, 0, 0), Quaternion.identity);
             newObject.transform.FindChild("Text").GetComponent<Text>().text = value.ToString();
             newObject.name = "goal" + goal.ToString();
             newObject.transform.SetParent(levelBlockGrid.transform, false);
@@ -474,7 +474,7 @@ public class LevelManager : MonoBehaviour
     public int calculateLevelStar()
     {
         int usedMove = this.boardScript.moveCount;
-        float percent = (float)1 - ((float)usedMove / (float)LevelsManager.activeLevel.moveLimit);
+        float percent = 1 - ((float)usedMove / (float)LevelsManager.activeLevel.moveLimit);
         int result = 0;
         if (percent <= 0.1f)
         {

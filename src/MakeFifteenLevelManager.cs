@@ -338,14 +338,14 @@ public class MakeFifteenLevelManager : MonoBehaviour
 	public void putLevelBlock (int goal, int type)
 	{
 		if (type > 0) {
-			var levelBlockClone = Instantiate (levelBlock, new Vector3 (0, 0, 0), Quaternion.identity) as GameObject;
+			var levelBlockClone = Instantiate (levelBlock, new Vector3 (0, 0, 0), Quaternion.identity);
 			levelBlockClone.transform.FindChild ("Text").GetComponent<Text> ().text = type.ToString ();
 			// The tag "M" + type links the goal block to its tile value. The name "goalN" is what
 			// blockReachAnimation looks up.
 			levelBlockClone.tag = "M" + type;
 			ThemeManager.instance.ApplyTheme (levelBlockClone, ThemeManager.instance.GetTheme (ThemeManager.instance.getActiveTheme ()), false);
-			(levelBlockClone as GameObject).name = "goal" + goal;
-			(levelBlockClone as GameObject).transform.SetParent (levelBlockGrid.transform, false);	
+			levelBlockClone.name = "goal" + goal;
+			levelBlockClone.transform.SetParent (levelBlockGrid.transform, false);	
 		}
 	}
 
@@ -595,7 +595,7 @@ public class MakeFifteenLevelManager : MonoBehaviour
     {
 		// The combo bonus grows 20% per step from 500 at combo 3: combo 5 gives 720, and combo 2
 		// gives 416.
-		int score =  (int)(500 * Mathf.Pow(1.2f, (float)(bonusCount- 3)));
+		int score =  (int)(500 * Mathf.Pow(1.2f, bonusCount- 3));
         {
 			GameObject scoreText = GameObject.Find ("Canvas/CenterGroup/ScoreGroup/scoreAnimation");
 			scoreText.GetComponent<Text> ().text = "+" + score;

@@ -31,7 +31,7 @@ public class MakeFifteenLevelsManager : MonoBehaviour
 		foreach (KeyValuePair<int, MakeFifteenLevel> i in MakeFifteenLevelsManager.levels) {
 			int key = i.Key;
 			MakeFifteenLevel level = i.Value;
-			GameObject newLevel = UnityEngine.Object.Instantiate (levelsBlock, new Vector3 (0, 0, 0), Quaternion.identity) as GameObject;
+			GameObject newLevel = UnityEngine.Object.Instantiate (levelsBlock, new Vector3 (0, 0, 0), Quaternion.identity);
 			newLevel.name = "level_" + key.ToString ();
 			newLevel.transform.SetParent (levelContent.transform, false);
 			// Blocks are keyed by level number, so InitLevels can address them by number. A
