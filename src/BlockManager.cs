@@ -256,9 +256,8 @@ public class BlockManager : MonoBehaviour
 
     public void transType4()
     {
-        type = type = 4;
-        Color32 toColor = new Color32();
-        toColor = ThemeManager.theme.B4;
+        type = 4;
+        Color32 toColor = ThemeManager.theme.B4;
         rightBlock.GetComponent<Image>().DOColor(toColor, 0.6f);
         leftBlock.GetComponent<Image>().DOColor(toColor, 0.6f);
         upBlock.GetComponent<Image>().DOColor(toColor, 0.6f);
@@ -270,9 +269,8 @@ public class BlockManager : MonoBehaviour
 
     public void transType5()
     {
-        type = type = 5;
-        Color32 toColor = new Color32();
-        toColor = ThemeManager.theme.B5;
+        type = 5;
+        Color32 toColor = ThemeManager.theme.B5;
         // Any failure while colouring, tagging or changing the font is swallowed, and the rotation
         // below still runs.
         try
@@ -308,8 +306,7 @@ public class BlockManager : MonoBehaviour
     /// </summary>
     public void changeColorType5(float time)
     {
-        Color32 toColor = new Color32();
-        toColor = ThemeManager.theme.B5;
+        Color32 toColor = ThemeManager.theme.B5;
 
         try
         {
@@ -335,8 +332,7 @@ public class BlockManager : MonoBehaviour
     /// </summary>
     public void bonusFifteenTrans(float time)
     {
-        Color32 toColor = new Color32();
-        toColor = ThemeManager.theme.M6;
+        Color32 toColor = ThemeManager.theme.M6;
 
         try
         {
@@ -367,12 +363,11 @@ public class BlockManager : MonoBehaviour
     public void transType(int type)
     {
         this.type = type;
-        Color32 toColor = new Color32();
         // Grey tone fades by 20 per type step from 210 at type 5: type 6 gives 190, type 9 gives
         // 130, and type 10 would give 110, so it is floored at 120.
         int tone = 210 - (type - 5) * 20;
         tone = tone < 120 ? 120 : tone;
-        toColor = new Color32((byte)tone, (byte)tone, (byte)tone, 255);
+        Color32 toColor = new Color32((byte)tone, (byte)tone, (byte)tone, 255);
         rightBlock.GetComponent<Image>().DOColor(toColor, 0.6f);
         leftBlock.GetComponent<Image>().DOColor(toColor, 0.6f);
         upBlock.GetComponent<Image>().DOColor(toColor, 0.6f);

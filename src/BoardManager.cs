@@ -247,8 +247,7 @@ public class BoardManager : MonoBehaviour
 			}
 
 			block.transform.DORotate(new Vector3(0, 0, 360), 0.6f, RotateMode.FastBeyond360);
-			var t1 = block.transform.DOScale(new Vector3(0, 0, 0), 0.25f);
-			t1.OnComplete(() =>
+			block.transform.DOScale(new Vector3(0, 0, 0), 0.25f).OnComplete(() =>
 			{
 				block.name = "<delete>";
 				block.tag = "delete";
@@ -638,11 +637,10 @@ public class BoardManager : MonoBehaviour
 		if (type == 0) type = UnityEngine.Random.Range(1, 3);
 
 		boardMatrix[x, y] = type;
-		GameObject newBlock = null;
 		// The prefab is looked up by reflection on a field named "block" + type, so each type a
 		// cell can hold needs a matching public field; types 6, 9 and 10 have none and would make
 		// GetValue throw on a null FieldInfo.
-		newBlock = (GameObject)GetType().GetField("block" + type.ToString()).GetValue(this);
+		GameObject newBlock = (GameObject)GetType().GetField("block" + type.ToString()).GetValue(this);
 
 		float xPos = x * blockSize;
 		float yPos = y * blockSize;

@@ -349,7 +349,6 @@ public class BonusFifteenBoardManager : BoardManager
 
     public IEnumerator incrementText(Text text, int from, int to, float time)
     {
-        int increment                                     = to - from;
         int length                                        = Mathf.CeilToInt(to - from);
 
         // Counts from from to to inclusive, so it takes length+1 steps of time/(length+1). From 0
@@ -599,8 +598,7 @@ public class BonusFifteenBoardManager : BoardManager
         // Check the step
         if (type == "connection") {
 
-	        List<Vector2> coordinats        = new List<Vector2>();
-	        coordinats = getConnectionMatrix(x, y);
+	        List<Vector2> coordinats = getConnectionMatrix(x, y);
 	        // getConnectionMatrix leaves out the tapped tile, so it is added to make the highlight
 	        // cover the whole group.
 	        coordinats.Add(new Vector2 (x, y));
@@ -653,8 +651,7 @@ public class BonusFifteenBoardManager : BoardManager
 
     public void PutNewBlocks()
     {
-        Dictionary<int, int>     weightTypes              = null;
-        weightTypes                                       = newBlockWeights();
+        Dictionary<int, int>     weightTypes              = newBlockWeights();
 
         for (int i = 1; i < Settings.columns + 1; i++) {
             for (int j = 1; j < Settings.rows + 1; j++) {
@@ -726,10 +723,9 @@ public class BonusFifteenBoardManager : BoardManager
 
         boardMatrix[x, y]                                 = type;
 
-        GameObject selectedObject                         = null;
         // The prefab is found by reflection on the public field named "mblock" plus the type, so
         // type must be 1 to 12. Renaming those fields breaks this lookup at runtime.
-        selectedObject                                    = (GameObject) this.GetType().GetField("mblock" + type).GetValue(this);
+        GameObject selectedObject                         = (GameObject) this.GetType().GetField("mblock" + type).GetValue(this);
 
         float xpos                                        = x * BoardManager.blockSize;
         float ypos                                        = y * BoardManager.blockSize;

@@ -471,8 +471,6 @@ public class BonusFifteenLevelBoardManager : BoardManager {
 
                         //empty block can go down check
                         int free_space = 1;
-
-                        free_space = 1;
                         // Finds the lowest vacant cell below y. If none is found, the loop ends at
                         // free_space == y and gap is 0.
                         for (; free_space < y; free_space++) {
@@ -691,7 +689,6 @@ public class BonusFifteenLevelBoardManager : BoardManager {
     public IEnumerator incrementText(Text text, int from, int to, float time)
     {
 
-        int increment = to - from;
 
         for (int i = from; i <= to; i++)
         {
@@ -776,9 +773,7 @@ public class BonusFifteenLevelBoardManager : BoardManager {
     {
         Settings.isGameBusy = true;
 
-        List<Vector2> coordinats = null;
-
-        coordinats = getSquareBonusMatrix(x,y,1);
+        List<Vector2> coordinats = getSquareBonusMatrix(x,y,1);
 
 
         SoundManager.instance.PlaySound("magicSound");
@@ -1107,9 +1102,7 @@ public class BonusFifteenLevelBoardManager : BoardManager {
     /// </summary>
     public void PutNewBlocks()
     {
-        Dictionary<int, int> tempWeight = null;
-
-        tempWeight = newBlockWeights();
+        Dictionary<int, int> tempWeight = newBlockWeights();
 
         for (int i = 1; i < Settings.columns+1; i++) {
             for (int j = 1; j < Settings.rows+1; j++) {
@@ -1219,9 +1212,7 @@ public class BonusFifteenLevelBoardManager : BoardManager {
 
         boardMatrix[x,y] = type;
 
-        GameObject block = null;
-
-        block = (GameObject)GetType().GetField("mblock"+type.ToString()).GetValue(this);
+        GameObject block = (GameObject)GetType().GetField("mblock"+type.ToString()).GetValue(this);
 
         float newBlockPositionX = x * blockSize;
         float newBlockPositionY = y * blockSize;

@@ -314,8 +314,7 @@ public class BonusFifteenLevelManager : MonoBehaviour {
         // Goal slots with type 0 or less get no block, so the bar holds only the goals the level
         // sets.
         if (type > 0) {
-            GameObject block;
-            block = Instantiate(levelBlock, new Vector3(0f, 0f, 0f), Quaternion.identity);
+            GameObject block = Instantiate(levelBlock, new Vector3(0f, 0f, 0f), Quaternion.identity);
             // The tag carries the block type so the theme can colour it like a board tile of the
             // same value.
             block.tag = "M" + type.ToString();

@@ -34,12 +34,7 @@ public class BonusFifteenLevelsManager : MonoBehaviour{
 		}else{
 			lockedGroup.SetActive(false);
 		}
-		GameObject gameObject = GameObject.Find("Canvas/PlayModeGroup/textGroup/bestText");
-		Text component = gameObject.GetComponent<Text>();
-		string key = Lang.instance.getKey("best");
-		string str = key + " : ";
-		int iNT = PlayerPrefs.GetInt("Game.bestScoreBonusFifteen");
-		component.text = str + iNT.ToString();
+		GameObject.Find("Canvas/PlayModeGroup/textGroup/bestText").GetComponent<Text>().text = Lang.instance.getKey("best") + " : " + PlayerPrefs.GetInt("Game.bestScoreBonusFifteen").ToString();
 
 	}
 	void Start(){
@@ -48,7 +43,6 @@ public class BonusFifteenLevelsManager : MonoBehaviour{
 		 // throw on Add.
 		 foreach(KeyValuePair<int,BonusFifteenLevel> entry in levels){
 	        int levelno=entry.Key;
-	        BonusFifteenLevel level=entry.Value;
 
 			GameObject levelBlock= Instantiate(levelsBlock, new Vector3(0,0,0), Quaternion.identity);
 			levelBlock.name="level_"+levelno;

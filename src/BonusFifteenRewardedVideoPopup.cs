@@ -59,8 +59,7 @@ public class BonusFifteenRewardedVideoPopup : MonoBehaviour
 
 	public void rewardedClosed() {
 
-		Popup p = GetComponent<Popup>();
-		p.Close();
+		GetComponent<Popup>().Close();
 		BonusFifteenManager.rewardedWatched = false;
 
 		BonusFifteenManager.instance.ShowGameOverPopup ();
@@ -79,8 +78,7 @@ public class BonusFifteenRewardedVideoPopup : MonoBehaviour
 
 	public void clickedNo() {
 
-		Popup p = GetComponent<Popup>();
-		p.Close();
+		GetComponent<Popup>().Close();
 		BonusFifteenManager.rewardedWatched = false;
 
 		BonusFifteenManager.instance.ShowGameOverPopup ();
@@ -88,8 +86,7 @@ public class BonusFifteenRewardedVideoPopup : MonoBehaviour
 
 	public void clickedOkey() {
 
-		Popup p = GetComponent<Popup>();
-		p.Close();
+		GetComponent<Popup>().Close();
 		// Marks the reward as watched for the game over popup that follows.
 		BonusFifteenManager.rewardedWatched = true;
 

@@ -15,7 +15,6 @@ public class Boost : MonoBehaviour{
 	/// then throw.
 	/// </summary>
 	public BoostButton getBoostButton(BoostType type){
-		BoostButton bb=null;
 		foreach (Transform child in boostGroup.transform) {
 			
 			BoostButton button = child.GetComponent<BoostButton>();
@@ -23,7 +22,7 @@ public class Boost : MonoBehaviour{
 				return button;
 			}
 		}
-		return bb;
+		return null;
 	}
 
 	public void setBoostEnable(BoostType type,bool status){

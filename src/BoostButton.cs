@@ -27,9 +27,6 @@ public class BoostButton : MonoBehaviour
 
     public void OnMouseDown()
     {
-        var wasActive = isActive;
-        isActive = wasActive;
-
         if (Settings.isGameBusy)
         {
             return;

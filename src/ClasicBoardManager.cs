@@ -261,7 +261,6 @@ public class ClasicBoardManager : BoardManager{
 		// Waits past the turn animations so every cell holds a block when read.
 		yield return new WaitForSeconds(0.6f);
 		try{
-			string boardText=string.Empty;
 			List<string> arrayText= new List<string>();
 			for(int k=1;k<Settings.columns+1;k++){
 				for(int y=1;y<Settings.rows+1;y++){
@@ -278,7 +277,7 @@ public class ClasicBoardManager : BoardManager{
 					arrayText.Add(k+";"+y+";"+bm.connectionCount+";"+bm.type);
 				}
 			}
-			boardText=string.Join("|", arrayText.ToArray());
+			string boardText=string.Join("|", arrayText.ToArray());
 			
 			PlayerPrefs.SetString("Game.boardTextForClasic",boardText);
 			PlayerPrefs.SetInt("Game.setupBoardFromStringForClasic",1);
@@ -291,8 +290,7 @@ public class ClasicBoardManager : BoardManager{
 
 	public void tutorialStep(int x,int y,string type,string message){
 		if(type=="connection"){
-	        List<Vector2>coordinats  = new List<Vector2>();
-	        coordinats=getConnectionMatrix (x,y);
+	        List<Vector2>coordinats=getConnectionMatrix (x,y);
 	        // The tapped cell is added because the connection list excludes it.
 	        coordinats.Add (new Vector2(x,y));
 	        highlight(coordinats);
@@ -314,8 +312,7 @@ public class ClasicBoardManager : BoardManager{
 		return dict;
 	}
 	public void PutNewBlocks(){
-		Dictionary<int, int> dict=null;
-		dict=newBlockWeights();
+		Dictionary<int, int> dict=newBlockWeights();
 		for(int k=1;k<Settings.columns+1;k++){
 			for(int y=1;y<Settings.rows+1;y++){
 				// Only cells emptied by the last merge are refilled.

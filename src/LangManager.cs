@@ -100,10 +100,9 @@ public class LangManager : MonoBehaviour
         WWW www = new WWW(url);
         yield return www;
 
-        Sprite sprite = new Sprite();
         // Only the 50 by 50 pixel corner of the downloaded texture becomes the sprite, at 100
         // pixels per unit.
-        sprite = Sprite.Create(www.texture, new Rect(0, 0, 50, 50), new Vector2(0.5f, 0.5f), 100);
+        Sprite sprite = Sprite.Create(www.texture, new Rect(0, 0, 50, 50), new Vector2(0.5f, 0.5f), 100);
         image.sprite = sprite;
     }
 }

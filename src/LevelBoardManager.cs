@@ -979,8 +979,7 @@ public class LevelBoardManager : BoardManager
 		// Blocks input for the whole bonus; activateGame re-enables it at the end.
 		Settings.isGameBusy = true;
 
-		List < Vector2 > coordinats = null;
-		coordinats = getSquareBonusMatrix(x, y, 1);
+		List < Vector2 > coordinats = getSquareBonusMatrix(x, y, 1);
 
 		SoundManager.instance.PlaySound("bonusAnimation");
         foreach (Vector2 coor in coordinats) {
@@ -1064,8 +1063,7 @@ public class LevelBoardManager : BoardManager
 
 	public void PutNewBlocks()
     { // blocklar\u0131 tekrar yarat
-        Dictionary<int, int> weights = null;
-        weights = newBlockWeights();
+        Dictionary<int, int> weights = newBlockWeights();
         for (int x = 1; x < Settings.columns + 1; x++) {
             for (int y = 1; y < Settings.rows + 1; y++) {
                 // Only cleared cells (0) are refilled. Walls, empty cells and ice keep their
@@ -1100,9 +1098,8 @@ return false;
         GameObject blockObject = (GameObject) GetType().GetField("block" + type).GetValue(this);
         float xNew = x * BoardManager.blockSize;
         float yNew = y * BoardManager.blockSize;
-        GameObject newBlock = null;
 		// Spawns two cells above the target and tweens down, so new blocks appear to drop in.
-		newBlock = Instantiate(blockObject, new Vector3(xNew, BoardManager.blockSize * (y + 2), 0), Quaternion.identity);
+		GameObject newBlock = Instantiate(blockObject, new Vector3(xNew, BoardManager.blockSize * (y + 2), 0), Quaternion.identity);
         newBlock.name = "block_" + x + y;
         newBlock.transform.position = new Vector3(xNew, BoardManager.blockSize * (y + 2), 0);
         newBlock.transform.SetParent(boardHolder, false);

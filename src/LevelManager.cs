@@ -169,8 +169,7 @@ public class LevelManager : MonoBehaviour
         GameObject.Find("Canvas/CenterGroup/Buttons").transform.Find("RetryButton").gameObject.SetActive(false);
         GameObject.Find("Canvas/CenterGroup/levelBar/moveGroup/Text").GetComponent<Text>().text = (LevelsManager.isTimeMod) ? Lang.instance.getKey("level_time") : Lang.instance.getKey("level_move");
 
-		AdjustEvent adjustEvent = new AdjustEvent("nmyq6f");
-		Adjust.trackEvent(adjustEvent);
+		Adjust.trackEvent(new AdjustEvent("nmyq6f"));
 
         // The goal bar and the board layout are prepared before setupScene, which reads
         // Settings.columns and Settings.rows and the colour percentages set here.

@@ -73,7 +73,6 @@ public class LevelsManager : MonoBehaviour
 		foreach (KeyValuePair<int, Level> iter in levels[selectedLevelMode][selectedLevelModeGroup])
 		{
 			int levelKey = iter.Key;
-			Level levelObject = iter.Value;
 			GameObject blockGameObject = Instantiate(levelsBlock, new Vector3(0, 0, 0), Quaternion.identity);
 			blockGameObject.name = "level_" + levelKey.ToString();
 			blockGameObject.transform.SetParent(levelContent.transform, false);

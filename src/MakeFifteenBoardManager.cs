@@ -390,7 +390,6 @@ public class MakeFifteenBoardManager : BoardManager {
     {
         // Each step waits time / (to - from + 1). For example, from 0 to 9 over 1 s is 0.1 s per
         // number. If to < from, nothing is shown.
-        int increment = to - from;
         for (int i = from; i <= to; i++)
         {
             text.text = i.ToString();
@@ -501,9 +500,7 @@ public class MakeFifteenBoardManager : BoardManager {
 
         Settings.isGameBusy = true;
 
-        List<Vector2> coordinats = null;
-
-        coordinats = getSquareBonusMatrix(x, y, 1);
+        List<Vector2> coordinats = getSquareBonusMatrix(x, y, 1);
 
 
         SoundManager.instance.PlaySound("bonusAnimation");
@@ -682,8 +679,7 @@ public class MakeFifteenBoardManager : BoardManager {
 
         if (type == "connection")
         {
-            List<Vector2> coordinats = new List<Vector2>();
-            coordinats = getConnectionMatrix(x, y);
+            List<Vector2> coordinats = getConnectionMatrix(x, y);
             // getConnectionMatrix's result is used here without the tapped cell, so the tapped
             // cell is added to the highlight explicitly.
             coordinats.Add(new Vector2(x, y));
@@ -746,8 +742,7 @@ public class MakeFifteenBoardManager : BoardManager {
 
     public void PutNewBlocks()
     {
-        Dictionary<int, int> blockWeights = null;
-        blockWeights = newBlockWeights();
+        Dictionary<int, int> blockWeights = newBlockWeights();
 
         for (int i = 1; i < Settings.columns + 1; i++)
         {
@@ -841,11 +836,9 @@ public class MakeFifteenBoardManager : BoardManager {
 
 
 
-        GameObject appropriateBlock = null;
-
         // The prefab is found by reflection on the field named "mblock" + type. Type must stay
         // between 1 and 12, or GetField returns null and this line throws.
-        appropriateBlock = (GameObject)GetType().GetField("mblock" + type).GetValue(this);
+        GameObject appropriateBlock = (GameObject)GetType().GetField("mblock" + type).GetValue(this);
 
         float xMove = x * blockSize;
         float yMove = y * blockSize;

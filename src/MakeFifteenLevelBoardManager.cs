@@ -503,7 +503,6 @@ public class MakeFifteenLevelBoardManager : BoardManager
 
     public IEnumerator incrementText(Text text, int from, int to, float time)
     {
-        var increment = to - from;
         for (int i = from; i <= to; i++)
         {
             // For example, with from 0, to 10 and time 1, there are 11 steps of 1/11 s each. When
@@ -564,8 +563,7 @@ public class MakeFifteenLevelBoardManager : BoardManager
     public IEnumerator type4Bonus(int bonusCount, int x, int y)
     {
         Settings.isGameBusy = true;
-        List<Vector2> coordinats = null;
-        coordinats = getSquareBonusMatrix(x, y, 1);
+        List<Vector2> coordinats = getSquareBonusMatrix(x, y, 1);
 
         SoundManager.instance.PlaySound("magicSound");
 
@@ -716,10 +714,7 @@ public class MakeFifteenLevelBoardManager : BoardManager
                 blockObject.GetComponent<BlockManager>().type = tempBoardMatrix[x, y];
                 blockObject.name = "block_" + x2 + y2;
 
-                int tmpx = x2 * blockSize;
-                int tmpy = y2 * blockSize;
-
-                blockObject.transform.DOLocalMove(new Vector3(tmpx, tmpy, 0), 0.25f).SetEase(Ease.OutQuad);
+                blockObject.transform.DOLocalMove(new Vector3(x2 * blockSize, y2 * blockSize, 0), 0.25f).SetEase(Ease.OutQuad);
             }
 
 
@@ -817,8 +812,7 @@ public class MakeFifteenLevelBoardManager : BoardManager
 
     public void PutNewBlocks()
     {
-        Dictionary<int, int> filtred = null;
-        filtred = newBlockWeights();
+        Dictionary<int, int> filtred = newBlockWeights();
 
         for (int x = 1; x < Settings.columns + 1; x++)
         {
@@ -892,10 +886,9 @@ public class MakeFifteenLevelBoardManager : BoardManager
             type = Random.Range(1, 3);
         }
         boardMatrix[x, y] = type;
-        GameObject getblock = null;
         // The prefab is found by reflection on the field name "mblock" + type, so a type with no
         // matching public field (13, for example) fails here.
-        getblock = (GameObject)GetType().GetField("mblock" + type).GetValue(this);
+        GameObject getblock = (GameObject)GetType().GetField("mblock" + type).GetValue(this);
         float xpos = x * blockSize;
         float ypos = y * blockSize;
         // The block spawns two block heights above its target cell and then tweens down into

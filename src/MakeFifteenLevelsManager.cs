@@ -30,7 +30,6 @@ public class MakeFifteenLevelsManager : MonoBehaviour
 		AdSystem.instance.hideBanner();
 		foreach (KeyValuePair<int, MakeFifteenLevel> i in MakeFifteenLevelsManager.levels) {
 			int key = i.Key;
-			MakeFifteenLevel level = i.Value;
 			GameObject newLevel = UnityEngine.Object.Instantiate (levelsBlock, new Vector3 (0, 0, 0), Quaternion.identity);
 			newLevel.name = "level_" + key.ToString ();
 			newLevel.transform.SetParent (levelContent.transform, false);

@@ -325,7 +325,6 @@ public class MakeFifteenManager : MonoBehaviour {
 	/// Any other score gives 0.
 	/// </summary>
 	public int calculateGold () {
-		float goldCount = 0;
 		if (score == 5) {
 			return 1;
 		} if (score == 6) {

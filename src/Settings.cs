@@ -469,8 +469,6 @@ public class Settings : MonoBehaviour
 
 			}
 
-			var infoData = jsonNode ["data"];
-
 			if (jsonNode["levels"] != null)
 			{
 				// The cache is rewritten only when a "levels" array is present, so a response
@@ -484,7 +482,6 @@ public class Settings : MonoBehaviour
 					// rest still load.
 					try
 					{
-						int levelID = level ["l"].AsInt;
 						Level _newLevel = new Level();
 						foreach (KeyValuePair<string, JSONNode> _property in level.AsObject) 
 						{
@@ -611,7 +608,6 @@ public class Settings : MonoBehaviour
 				{
 					try
 					{
-						int levelID = level ["l"].AsInt;
 						BonusFifteenLevel _newLevel = new BonusFifteenLevel();
 						foreach (KeyValuePair<string, JSONNode> _property in level.AsObject) 
 						{
@@ -683,7 +679,6 @@ public class Settings : MonoBehaviour
 				{
 					try
 					{
-						int levelID = level ["l"].AsInt;
 						MakeFifteenLevel _newLevel = new MakeFifteenLevel();
 						foreach (KeyValuePair<string, JSONNode> _property in level.AsObject) 
 						{
@@ -996,9 +991,8 @@ public class Settings : MonoBehaviour
 		for(int i = 0; i < 40; i++)
 		{
 			yield return new WaitForSeconds (1);
-			Transform parent = particles.gameObject.transform;
 			GameObject _particle = Instantiate (particle, new Vector3 (0, 0, 0), Quaternion.identity);
-			_particle.transform.SetParent (parent,false);
+			_particle.transform.SetParent (particles.transform,false);
 
 		}
 
