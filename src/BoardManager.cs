@@ -182,11 +182,11 @@ public class BoardManager : MonoBehaviour
 				GameObject bl = getBlockObject(i, j);
 				if (bl == null) return connectionVector;
 
-				BlockManager tempblock = bl.GetComponent<BlockManager>();
-				if (tempblock.connectionCount > maxConnection) maxConnection = tempblock.connectionCount;
+				BlockManager blockManager = bl.GetComponent<BlockManager>();
+				if (blockManager.connectionCount > maxConnection) maxConnection = blockManager.connectionCount;
 
 				// The sum is the tile's own connectionCount plus each group member's.
-				if (tempblock.connectionCount + totalConnection >= Settings.hideLimit)
+				if (blockManager.connectionCount + totalConnection >= Settings.hideLimit)
 				{
 					connectionVector.x = i;
 					connectionVector.y = j;
@@ -304,22 +304,20 @@ public class BoardManager : MonoBehaviour
 		// loses all lines, and the columns just left and right of the span lose one side each.
 		for (int i = minY; i <= maxY; i++)
 		{
-			int maxx = Settings.columns;
-			int minx = 0;
+			int leftX = Settings.columns;
+			int rightX = 0;
 
 			for (int j = 1; j <= Settings.columns; j++)
 			{
-				// Despite the names, minx ends as the rightmost and maxx as the leftmost group
-				// column in this row.
 				if (matrix[j, i] == 1)
 				{
-					if (j > minx) minx = j;
-					if (j < maxx) maxx = j;
+					if (j > rightX) rightX = j;
+					if (j < leftX) leftX = j;
 				}
 			}
 
 
-			for (int j = maxx; j <= minx; j++)
+			for (int j = leftX; j <= rightX; j++)
 			{
 				if (matrix[j, i] != 1) continue;
 
@@ -333,19 +331,19 @@ public class BoardManager : MonoBehaviour
 			}
 
 
-			if (maxx > 1)
+			if (leftX > 1)
 			{
 				for (int k = Settings.rows; k >= i; k--)
 				{
-					removesLeft.Add(new Vector2(maxx - 1, k));
+					removesLeft.Add(new Vector2(leftX - 1, k));
 				}
 			}
 
-			if (minx < Settings.columns)
+			if (rightX < Settings.columns)
 			{
 				for (int k = Settings.rows; k >= i; k--)
 				{
-					removesRight.Add(new Vector2(minx + 1, k));
+					removesRight.Add(new Vector2(rightX + 1, k));
 				}
 			}
 		}
@@ -506,26 +504,24 @@ public class BoardManager : MonoBehaviour
 			{
 				if (boardMatrix[i, j] != 0)
 				{
-					int emptycount = 1;
-					//find current block empty count
-					emptycount = 1;
+					int lowestEmptyRow = 1;
 					// Scans the column from the bottom for the first empty row; if none is found
-					// below row Settings.rows, emptycount ends at Settings.rows and count stays
+					// below row Settings.rows, lowestEmptyRow ends at Settings.rows and fallDistance stays
 					// zero or negative, so the block does not move.
-					for (; emptycount < Settings.rows; emptycount++)
+					for (; lowestEmptyRow < Settings.rows; lowestEmptyRow++)
 					{
-						if (boardMatrix[i, emptycount] == 0) break;
+						if (boardMatrix[i, lowestEmptyRow] == 0) break;
 					}
 
-					// Example: a block at j=5 with the lowest hole at row 2 gives count 3, and the
+					// Example: a block at j=5 with the lowest hole at row 2 gives fallDistance 3, and the
 					// block moves to row 2; the loop runs bottom-up, so that freed cell becomes
 					// the next hole for blocks above.
-					int count = j - emptycount;
+					int fallDistance = j - lowestEmptyRow;
 
-					if (count > 0)
+					if (fallDistance > 0)
 					{
-						boardMatrix[i, j - count] = boardMatrix[i, j];
-						blockObjectHolder[i, j - count] = blockObjectHolder[i, j];
+						boardMatrix[i, j - fallDistance] = boardMatrix[i, j];
+						blockObjectHolder[i, j - fallDistance] = blockObjectHolder[i, j];
 						boardMatrix[i, j] = 0;
 
 						// The object is read from the old cell, whose holder entry is left as it
@@ -534,10 +530,10 @@ public class BoardManager : MonoBehaviour
 
 						float x = i * blockSize;
 
-						oldAndNewCoordinats.Add(new int[] { i, j, i, j - count });
+						oldAndNewCoordinats.Add(new int[] { i, j, i, j - fallDistance });
 
 						if (bl != null)
-							bl.transform.DOLocalMove(new Vector3(x, (j - count) * blockSize), 0.2f).SetEase(Ease.Linear);
+							bl.transform.DOLocalMove(new Vector3(x, (j - fallDistance) * blockSize), 0.2f).SetEase(Ease.Linear);
 					}
 
 				}
@@ -619,15 +615,15 @@ public class BoardManager : MonoBehaviour
 	//find empty block below the current block
 	public int findEmptyBlock(int currentX, int currentY)
 	{
-		int x = 0;
+		int emptyCount = 0;
 		for (int i = currentY; i > 0; i--)
 		{
 			if (boardMatrix[currentX, i] == 0)
 			{
-				x++;
+				emptyCount++;
 			}
 		}
-		return x;
+		return emptyCount;
 	}
 
 	//an the create block in given coordinats
@@ -640,14 +636,14 @@ public class BoardManager : MonoBehaviour
 		// The prefab is looked up by reflection on a field named "block" + type, so each type a
 		// cell can hold needs a matching public field; types 6, 9 and 10 have none and would make
 		// GetValue throw on a null FieldInfo.
-		GameObject newBlock = (GameObject)GetType().GetField("block" + type.ToString()).GetValue(this);
+		GameObject prefab = (GameObject)GetType().GetField("block" + type.ToString()).GetValue(this);
 
 		float xPos = x * blockSize;
 		float yPos = y * blockSize;
 
 		// Blocks spawn two rows above their target cell and tween down, so new tiles appear to
 		// drop in from above.
-		GameObject block = Instantiate(newBlock, new Vector3(xPos, blockSize * (y + 2), 0), Quaternion.identity);
+		GameObject block = Instantiate(prefab, new Vector3(xPos, blockSize * (y + 2), 0), Quaternion.identity);
 		block.name = "block_" + x + y;
 		block.transform.position = new Vector3(xPos, blockSize * (y + 2), 0);
 		block.transform.SetParent(boardHolder, false);

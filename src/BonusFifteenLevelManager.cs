@@ -529,9 +529,9 @@ public class BonusFifteenLevelManager : MonoBehaviour {
 
     public IEnumerator showMessageAndHide(int bonusCount) {
         // Combo bonus grows 20% per step from 500 at combo 3. Combo 5 gives 720.
-        int score = (int)(500 * Mathf.Pow(1.2f, bonusCount - 3));
+        int comboScore = (int)(500 * Mathf.Pow(1.2f, bonusCount - 3));
         GameObject scoreText = GameObject.Find("Canvas/CenterGroup/ScoreGroup/scoreAnimation");
-        scoreText.GetComponent<Text>().text = "+" + score.ToString();
+        scoreText.GetComponent<Text>().text = "+" + comboScore.ToString();
         bonusMessageObject.transform.FindChild("Text").GetComponent<Text>().text = "Combo " + bonusCount.ToString();
         yield return new WaitForSeconds(0.7f);
         bonusMessageObject.transform.DOLocalMoveX(0f, 0.5f).SetEase(Ease.OutExpo);
@@ -541,7 +541,7 @@ public class BonusFifteenLevelManager : MonoBehaviour {
         scoreText.transform.DOLocalMoveY(-65f, 0.3f);
         scoreText.GetComponent<Text>().DOColor(new Color32(118, 173, 175, 255), 0.3f);
         yield return new WaitForSeconds(0.3f);
-        updateScore(score);
+        updateScore(comboScore);
         scoreText.GetComponent<Text>().DOColor(new Color32(118, 173, 175, 0), 0.3f);
         yield return new WaitForSeconds(1f);
         // Resets the message to the left side for the next combo; the score text drops back below
@@ -552,14 +552,14 @@ public class BonusFifteenLevelManager : MonoBehaviour {
 
     public IEnumerator showBonusScore(int score) {
         yield return new WaitForSeconds(0.1f);
-        GameObject text = GameObject.Find("Canvas/CenterGroup/ScoreGroup/scoreAnimation");
-        text.transform.DOLocalMoveY(-65f, 0.3f);
-        text.GetComponent<Text>().DOColor(new Color32(254, 206, 108, 255), 0.3f);
+        GameObject scoreText = GameObject.Find("Canvas/CenterGroup/ScoreGroup/scoreAnimation");
+        scoreText.transform.DOLocalMoveY(-65f, 0.3f);
+        scoreText.GetComponent<Text>().DOColor(new Color32(254, 206, 108, 255), 0.3f);
         yield return new WaitForSeconds(0.6f);
         updateScore(score);
-        text.GetComponent<Text>().DOColor(new Color32(254, 206, 108, 0), 0.6f);
+        scoreText.GetComponent<Text>().DOColor(new Color32(254, 206, 108, 0), 0.6f);
         yield return new WaitForSeconds(0.6f);
-        text.transform.DOLocalMoveY(-165f, 0.6f);
+        scoreText.transform.DOLocalMoveY(-165f, 0.6f);
     }
 
     public void updateScore(int newScore) {

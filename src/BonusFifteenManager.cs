@@ -465,14 +465,14 @@ public class BonusFifteenManager : MonoBehaviour {
 	public IEnumerator showBonusScore(int score)
 	{
 		yield return new WaitForSeconds(0.1f);
-		GameObject text = GameObject.Find("Canvas/CenterGroup/ScoreGroup/scoreAnimation");
-		text.transform.DOLocalMoveY(-65,0.3f);
-		text.GetComponent<Text>().DOColor(new Color32(254,206,108,255), 0.3f);
+		GameObject scoreText = GameObject.Find("Canvas/CenterGroup/ScoreGroup/scoreAnimation");
+		scoreText.transform.DOLocalMoveY(-65,0.3f);
+		scoreText.GetComponent<Text>().DOColor(new Color32(254,206,108,255), 0.3f);
 		yield return new WaitForSeconds(0.6f);
 		updateScore(score);
-		text.GetComponent<Text>().DOColor(new Color32(254,206,108,0), 0.6f);
+		scoreText.GetComponent<Text>().DOColor(new Color32(254,206,108,0), 0.6f);
 		yield return new WaitForSeconds(0.6f);
-		text.transform.DOLocalMoveY(-165,0.6f);
+		scoreText.transform.DOLocalMoveY(-165,0.6f);
 	}
 
 	//increment score bestScore indicators

@@ -62,9 +62,9 @@ public class ClasicBoardManager : BoardManager{
 
 		// Saved format is "x;y;connectionCount;type" per cell, joined by "|", matching
 		// saveBoardState. A malformed entry throws FormatException and ends the coroutine.
-		string[] fillArray = boardText.Split("|"[0]);
-		foreach (string pieceArray in fillArray) {
-			string[] pieceParts = pieceArray.Split(";"[0]);
+		string[] pieces = boardText.Split("|"[0]);
+		foreach (string piece in pieces) {
+			string[] pieceParts = piece.Split(";"[0]);
 			int x=int.Parse(pieceParts[0]);
 			int y=int.Parse(pieceParts[1]);
 			int connectionCount=int.Parse(pieceParts[2]);
@@ -119,11 +119,11 @@ public class ClasicBoardManager : BoardManager{
 		int totalConnection=0;
         int biggestConnection = 0;
         foreach(Vector2 point in coordinats){
-			var obj = getBlockObject((int)point.x ,(int)point.y);
-			if(obj!=null){
-				totalConnection+=obj.GetComponent<BlockManager>().connectionCount;
-				if(obj.GetComponent<BlockManager>().connectionCount>biggestConnection){
-					biggestConnection=obj.GetComponent<BlockManager>().connectionCount;
+			var blockObject = getBlockObject((int)point.x ,(int)point.y);
+			if(blockObject!=null){
+				totalConnection+=blockObject.GetComponent<BlockManager>().connectionCount;
+				if(blockObject.GetComponent<BlockManager>().connectionCount>biggestConnection){
+					biggestConnection=blockObject.GetComponent<BlockManager>().connectionCount;
 				}
 			}
 		}
@@ -181,36 +181,36 @@ public class ClasicBoardManager : BoardManager{
 		List<Vector2> matrix = new List<Vector2> ();
 		
 		matrix.Add (new Vector2(xcoor,ycoor));
-		int tempx1 = xcoor - 1;
-		int tempx2 = xcoor + 1;
-		int tempy1 = ycoor - 1;
-		int tempy2 = ycoor + 1;
+		int minX = xcoor - 1;
+		int maxX = xcoor + 1;
+		int minY = ycoor - 1;
+		int maxY = ycoor + 1;
 		
 		// Keeps the 3x3 area inside the board by shifting it inward at an edge, so it always
 		// covers three rows and columns. The y bounds use Settings.columns, valid only while the
 		// board is square.
-		if (tempx2 == Settings.columns + 1) {
-			  tempx2 = Settings.columns;
-			  tempx1 = Settings.columns-2;
+		if (maxX == Settings.columns + 1) {
+			  maxX = Settings.columns;
+			  minX = Settings.columns-2;
 		}
 		
-		if (tempx1 == 0) {
-			tempx1 = 1;
-			tempx2 = 3;
+		if (minX == 0) {
+			minX = 1;
+			maxX = 3;
 		}
 		
-		if (tempy2 == Settings.columns + 1) {
-			tempy2 = Settings.columns;
-			tempy1 = Settings.columns-2;
+		if (maxY == Settings.columns + 1) {
+			maxY = Settings.columns;
+			minY = Settings.columns-2;
 		}
 		
-		if (tempy1 == 0) {
-			tempy1 = 1;
-			tempy2 = 3;
+		if (minY == 0) {
+			minY = 1;
+			maxY = 3;
 		}
 
-		for (int i = tempx1; i <= tempx2; i++) {
-			for (int j = tempy1; j <= tempy2; j++) {
+		for (int i = minX; i <= maxX; i++) {
+			for (int j = minY; j <= maxY; j++) {
 				// Cells of type 5 are left out of the area; the tapped cell is added first
 				// regardless, so it can appear twice.
 				if(boardMatrix[i,j]!=5){

@@ -64,8 +64,8 @@ public class ClasicGameOverPopup : MonoBehaviour {
 		string board = PlayerPrefs.GetString("Game.boardTextForClasic");
 		// Format is "x;y;number;type" per block, blocks separated by '|'. An empty or malformed
 		// entry makes int.Parse throw and ends the coroutine, leaving the image part-built.
-		string[] blocksTM = board.Split('|');
-		foreach (string blockData in blocksTM) {
+		string[] blocks = board.Split('|');
+		foreach (string blockData in blocks) {
 			string[] data = blockData.Split(';');
 			
 			int x = int.Parse(data[0]);
@@ -93,12 +93,12 @@ public class ClasicGameOverPopup : MonoBehaviour {
 	// Returns a List of matching neighbors of given position.
 	private List<Vector2> getConnectionMatrix(int x, int y)
 	{
-		List<Vector2> arr = new List<Vector2>() ;
-		checkNeighbour(ref arr, x, y);
+		List<Vector2> allCoordinats = new List<Vector2>() ;
+		checkNeighbour(ref allCoordinats, x, y);
 		// The flood fill adds the start cell back when it is reached through a neighbour, so it is
 		// removed to leave only the other members of the group.
-		arr.Remove(new Vector2(x, y));
-		return arr;
+		allCoordinats.Remove(new Vector2(x, y));
+		return allCoordinats;
     }
 
 	public void makeConnection () {
@@ -111,34 +111,34 @@ public class ClasicGameOverPopup : MonoBehaviour {
 				// cells has Count of minimumConnectionCount - 1; with the classic value 3, two
 				// matching neighbours are enough.
 				if (connectionMatrix.Count >= Settings.minimumConnectionCount - 1) {
-					bool MBottom = false;
-					bool MRight = false;
-					bool MTop = false;
-					bool MLeft = false;
+					bool up = false;
+					bool right = false;
+					bool down = false;
+					bool left = false;
 					// Bounds checks keep each lookup inside 1..columns and 1..rows, so edge cells
 					// never compare against the unused row or column.
 					if (j < Settings.rows) {
 						if (boardMatrix[i, j+1] == boardMatrix[i, j]) {
-							MBottom = true;
+							up = true;
 						}
 					}
 					if (i < Settings.columns) {
 						if (boardMatrix[i+1, j] == boardMatrix[i, j]) {
-							MRight = true;
+							right = true;
 						}
 					}
 					if (j > 1) {
 						if (boardMatrix[i, j-1] == boardMatrix[i, j]) {
-							MTop = true;
+							down = true;
 						}
 					}
 					if (i > 1) {
 						if (boardMatrix[i-1, j] == boardMatrix[i, j]) {
-							MLeft = true;
+							left = true;
 						}
 					}
 
-					gameObject.transform.FindChild("BoardImage/block_"+i+j).GetComponent<BlockManager>().makeConnection(MBottom, MRight, MTop, MLeft);
+					gameObject.transform.FindChild("BoardImage/block_"+i+j).GetComponent<BlockManager>().makeConnection(up, right, down, left);
 				} else {
 					gameObject.transform.FindChild("BoardImage/block_"+i+j).GetComponent<BlockManager>().removeConnection();
 				}

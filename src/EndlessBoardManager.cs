@@ -58,8 +58,8 @@ public class EndlessBoardManager : BoardManager{
 
 		// "x;y;connectionCount;type" per cell, joined by "|", as saveBoardState writes it and
 		// EndlessGameOverPopup draws it.
-		foreach (string pieceArray in boardText.Split('|')) {
-			string[] pieceParts = pieceArray.Split(';');
+		foreach (string piece in boardText.Split('|')) {
+			string[] pieceParts = piece.Split(';');
 			createBlock(int.Parse(pieceParts[0]),int.Parse(pieceParts[1]),int.Parse(pieceParts[3]),int.Parse(pieceParts[2]));
 		}
 		yield return new WaitForSeconds(0.02f);

@@ -50,10 +50,10 @@ public class EndlessGameOverPopup : MonoBehaviour
 
     public void rewardedDisplayed()
     {
-        int goldMultiply = 15;
-        GoldManager.increment(goldMultiply);
+        int rewardGold = 15;
+        GoldManager.increment(rewardGold);
         gameObject.transform.FindChild("goldGroup/gold").GetComponent<Text>().text = GoldManager.count().ToString();
-        gameObject.transform.FindChild("BoardGroup/earned/gold").GetComponent<Text>().text = (int.Parse(gameObject.transform.FindChild("BoardGroup/earned/gold").GetComponent<Text>().text) + goldMultiply).ToString();
+        gameObject.transform.FindChild("BoardGroup/earned/gold").GetComponent<Text>().text = (int.Parse(gameObject.transform.FindChild("BoardGroup/earned/gold").GetComponent<Text>().text) + rewardGold).ToString();
     }
 
     public void rewardedClosed()
@@ -96,13 +96,13 @@ public class EndlessGameOverPopup : MonoBehaviour
 
             int positionX = int.Parse(partInfo[0]);
             int positionY = int.Parse(partInfo[1]);
-            int rank = int.Parse(partInfo[2]);
-            int number = int.Parse(partInfo[3]);
+            int connectionCount = int.Parse(partInfo[2]);
+            int type = int.Parse(partInfo[3]);
 
-            boardMatrix[positionX, positionY] = number;
-            Color32 themeColor = ThemeManager.GetThemeColor("B", number);
+            boardMatrix[positionX, positionY] = type;
+            Color32 themeColor = ThemeManager.GetThemeColor("B", type);
             GameObject block = gameObject.transform.FindChild("BoardGroup/BoardImage/block_" + positionX.ToString() + positionY.ToString()).gameObject;
-            block.GetComponent<BlockManager>().setNumber(rank, false);
+            block.GetComponent<BlockManager>().setNumber(connectionCount, false);
             block.transform.FindChild("upBlock").GetComponent<Image>().DOColor(themeColor, 0.3f);
             block.transform.FindChild("downBlock").GetComponent<Image>().DOColor(themeColor, 0.3f);
             block.transform.FindChild("leftBlock").GetComponent<Image>().DOColor(themeColor, 0.3f);

@@ -306,12 +306,12 @@ public class EndlessManager : MonoBehaviour {
 		PlayerPrefs.SetInt ("Game.setupBoardFromStringForEndless", value);
 	}
 	public void rewardedDisplayed(){
-		GameObject obj = GameObject.Find ("RewardedVideoPopup(Clone)");
-		if (obj != null) {
+		GameObject popup = GameObject.Find ("RewardedVideoPopup(Clone)");
+		if (popup != null) {
 			// The gold is granted only if the rewarded popup still exists, so a reward that
 			// arrives after it closed pays nothing here.
 			GoldManager.increment (calculateGold ());
-			obj.GetComponent<rewardedVideoPopup> ().rewardedDisplayed ();
+			popup.GetComponent<rewardedVideoPopup> ().rewardedDisplayed ();
 		}
 		
 	}
@@ -360,9 +360,9 @@ public class EndlessManager : MonoBehaviour {
 	public IEnumerator showMessageAndHide(int bonusCount){
 		// Combo bonus grows 20% per step past 3: bonusCount 3 gives 500, 4 gives 600, 5 gives 720.
 		// A count below 3 gives less than 500, e.g. 2 gives 416 after truncation.
-		int score = (int)(500 * Mathf.Pow (1.2f, bonusCount - 3));
+		int comboScore = (int)(500 * Mathf.Pow (1.2f, bonusCount - 3));
 		GameObject scoreText = GameObject.Find ("Canvas/CenterGroup/ScoreGroup/scoreAnimation");
-		scoreText.GetComponent<Text> ().text = "+" + score.ToString ();
+		scoreText.GetComponent<Text> ().text = "+" + comboScore.ToString ();
 		bonusMessageObject.transform.FindChild ("Text").GetComponent<Text> ().text = "Combo " + bonusCount;
 		yield return new WaitForSeconds (0.7f);
 		bonusMessageObject.transform.DOLocalMoveX (0, 0.5f).SetEase(Ease.OutCubic);
@@ -372,7 +372,7 @@ public class EndlessManager : MonoBehaviour {
 		scoreText.transform.DOLocalMoveY (-65, 0.3f);
 		scoreText.GetComponent<Text> ().DOColor (new Color32 (118, 173, 175, 255), 0.3f);
 		yield return new WaitForSeconds (0.3f);
-		updateScore (score);
+		updateScore (comboScore);
 		scoreText.GetComponent<Text> ().DOColor (new Color32 (118, 173, 175, 0), 0.3f);
 		yield return new WaitForSeconds (1f);
 		// Parked on the left again, ready for the next combo.
@@ -381,14 +381,14 @@ public class EndlessManager : MonoBehaviour {
 	}
 	public IEnumerator showBonusScore(int score){
 		yield return new WaitForSeconds (0.1f);
-		GameObject text = GameObject.Find ("Canvas/CenterGroup/ScoreGroup/scoreAnimation");
-		text.transform.DOLocalMoveY (-65, 0.3f);
-		text.GetComponent<Text> ().DOColor (new Color32 (254, 206, 108, 255), 0.3f);
+		GameObject scoreText = GameObject.Find ("Canvas/CenterGroup/ScoreGroup/scoreAnimation");
+		scoreText.transform.DOLocalMoveY (-65, 0.3f);
+		scoreText.GetComponent<Text> ().DOColor (new Color32 (254, 206, 108, 255), 0.3f);
 		yield return new WaitForSeconds (0.6f);
 		updateScore (score);
-		text.GetComponent<Text> ().DOColor (new Color32 (254, 206, 108, 0), 0.6f);
+		scoreText.GetComponent<Text> ().DOColor (new Color32 (254, 206, 108, 0), 0.6f);
 		yield return new WaitForSeconds (0.6f);
-		text.transform.DOLocalMoveY (-165, 0.6f);
+		scoreText.transform.DOLocalMoveY (-165, 0.6f);
 	}
 	public void updateScore(int newScore){
 		int oldScore = score;

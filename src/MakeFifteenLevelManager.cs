@@ -595,10 +595,10 @@ public class MakeFifteenLevelManager : MonoBehaviour
     {
 		// The combo bonus grows 20% per step from 500 at combo 3: combo 5 gives 720, and combo 2
 		// gives 416.
-		int score =  (int)(500 * Mathf.Pow(1.2f, bonusCount- 3));
+		int comboScore =  (int)(500 * Mathf.Pow(1.2f, bonusCount- 3));
         {
 			GameObject scoreText = GameObject.Find ("Canvas/CenterGroup/ScoreGroup/scoreAnimation");
-			scoreText.GetComponent<Text> ().text = "+" + score;
+			scoreText.GetComponent<Text> ().text = "+" + comboScore;
 
 			bonusMessageObject.transform.FindChild ("Text").GetComponent<Text> ().text = "Combo " +bonusCount;
 			// Steps are timed to the tweens: slide in, hold, slide out, then lift and fade the
@@ -613,7 +613,7 @@ public class MakeFifteenLevelManager : MonoBehaviour
 			scoreText.transform.DOLocalMoveY (-65, 0.3f);
 			scoreText.GetComponent<Text>().DOColor(new Color32(118, 173, 175, 255), 0.3f);
 			yield return new WaitForSeconds(0.3f);
-			updateScore(score);
+			updateScore(comboScore);
 			scoreText.GetComponent<Text>().DOColor(new Color32(118, 173, 175, 0), 0.3f);
 			yield return new WaitForSeconds(1.0f);
 			// The message is reset off-screen left so the next combo slides in from the same side.
@@ -626,16 +626,16 @@ public class MakeFifteenLevelManager : MonoBehaviour
 	public IEnumerator showBonusScore(int score)
 	{
 		yield return new WaitForSeconds (0.1f);
-		GameObject text = GameObject.Find ("Canvas/CenterGroup/ScoreGroup/scoreAnimation");
-		text.transform.DOLocalMoveY (-65, 0.3f);
-		text.GetComponent<Text>().DOColor(new Color32(254, 206, 108, 255), 0.3f);
+		GameObject scoreText = GameObject.Find ("Canvas/CenterGroup/ScoreGroup/scoreAnimation");
+		scoreText.transform.DOLocalMoveY (-65, 0.3f);
+		scoreText.GetComponent<Text>().DOColor(new Color32(254, 206, 108, 255), 0.3f);
 
 		yield return new WaitForSeconds(0.6f);
 		updateScore(score);
-		text.GetComponent<Text>().DOColor(new Color32(254,206,108, 0), 0.6f);
+		scoreText.GetComponent<Text>().DOColor(new Color32(254,206,108, 0), 0.6f);
 		yield return new WaitForSeconds(0.6f);
 		//score close
-		text.transform.DOLocalMoveY (-165, 0.6f);
+		scoreText.transform.DOLocalMoveY (-165, 0.6f);
 	}
 
 	public void updateScore(int newScore)

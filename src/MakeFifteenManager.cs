@@ -355,9 +355,9 @@ public class MakeFifteenManager : MonoBehaviour {
 	public IEnumerator showMessageAndHide (int bonusCount) {
 		// The combo bonus grows 20% per step from 500 at combo 3; for example combo 5 gives
 		// (int)(500*1.44)=720, and lower combos give less than 500.
-		int score = (int)(500f * Mathf.Pow(1.2f, bonusCount-3));
+		int comboScore = (int)(500f * Mathf.Pow(1.2f, bonusCount-3));
 		GameObject scoreText = GameObject.Find("Canvas/CenterGroup/ScoreGroup/scoreAnimation");
-		scoreText.GetComponent<Text>().text = "+"+score.ToString();
+		scoreText.GetComponent<Text>().text = "+"+comboScore.ToString();
 		bonusMessageObject.transform.FindChild ("Text").GetComponent<Text> ().text = "Combo "+bonusCount.ToString();
 		yield return new WaitForSeconds (0.7f);
 		bonusMessageObject.transform.DOLocalMoveX (0, 0.5f).SetEase(Ease.OutCubic);
@@ -367,7 +367,7 @@ public class MakeFifteenManager : MonoBehaviour {
 		scoreText.transform.DOLocalMoveY(-65,0.3f);
 		scoreText.GetComponent<Text>().DOColor(new Color32(118,173,175,255),0.3f);
 		yield return new WaitForSeconds (0.3f);
-		updateScore (score);
+		updateScore (comboScore);
 		scoreText.GetComponent<Text>().DOColor(new Color32(118,173,175,0),0.3f);
 		yield return new WaitForSeconds (1f);
 		bonusMessageObject.transform.localPosition = new Vector3(-2000,bonusMessageObject.transform.localPosition.y,0);
@@ -377,14 +377,14 @@ public class MakeFifteenManager : MonoBehaviour {
 
 	public IEnumerator showBonusScore (int score) {
 		yield return new WaitForSeconds (0.1f);
-		GameObject text = GameObject.Find ("Canvas/CenterGroup/ScoreGroup/scoreAnimation");
-		text.transform.DOLocalMoveY (-65, 0.3f);
-		text.GetComponent<Text> ().DOColor (new Color32 (254,206,108,255), 0.3f);
+		GameObject scoreText = GameObject.Find ("Canvas/CenterGroup/ScoreGroup/scoreAnimation");
+		scoreText.transform.DOLocalMoveY (-65, 0.3f);
+		scoreText.GetComponent<Text> ().DOColor (new Color32 (254,206,108,255), 0.3f);
 		yield return new WaitForSeconds (0.6f);
 		updateScore (score);
-		text.GetComponent<Text> ().DOColor (new Color32 (254,206,108,0), 0.6f);
+		scoreText.GetComponent<Text> ().DOColor (new Color32 (254,206,108,0), 0.6f);
 		yield return new WaitForSeconds (0.6f);
-		text.transform.DOLocalMoveY (-165, 0.6f);
+		scoreText.transform.DOLocalMoveY (-165, 0.6f);
 	}
 	
 	public void updateScore (int newScore) {
