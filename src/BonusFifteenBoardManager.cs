@@ -12,7 +12,7 @@ public class BonusFifteenBoardManager : BoardManager
     private bool               goToType5;
     private int                bonusBlockCount;
     private int                bonusCount;
-    private int                forceType4MoveCount = -1;
+    private int                forceType5MoveCount = -1;
     public GameObject          mblock1;
 	public GameObject          mblock2;
 	public GameObject          mblock3;
@@ -55,7 +55,7 @@ public class BonusFifteenBoardManager : BoardManager
         // Make shade connections
         makeConnection();
 
-        // Resetting here makes forceType4MoveCount and the move-based checks count from a fresh
+        // Resetting here makes forceType5MoveCount and the move-based checks count from a fresh
         // board.
         moveCount = 0;
         checkLightup();
@@ -656,19 +656,19 @@ public class BonusFifteenBoardManager : BoardManager
         for (int i = 1; i < Settings.columns + 1; i++) {
             for (int j = 1; j < Settings.rows + 1; j++) {
                 if (boardMatrix[i, j] == 0) {
-                    int withraw                           = WeightedRandomizer.From(weightTypes).TakeOne();
-                    // forceType4MoveCount is -1 unless set, and moveCount is never negative. When
+                    int newType                           = WeightedRandomizer.From(weightTypes).TakeOne();
+                    // forceType5MoveCount is -1 unless set, and moveCount is never negative. When
                     // it matches, one new tile is forced to type 5 and the force is cleared.
-                    if (moveCount == forceType4MoveCount) {
-                        withraw                           = 5;
-                        forceType4MoveCount               = -1;
+                    if (moveCount == forceType5MoveCount) {
+                        newType                           = 5;
+                        forceType5MoveCount               = -1;
                     }
 
-                    if (withraw == 5) {
+                    if (newType == 5) {
                         // Type 5 tiles get number 50 instead of the default 1.
-                        createBlock(i, j, withraw, 50);
+                        createBlock(i, j, newType, 50);
                     } else {
-                        createBlock(i, j, withraw);
+                        createBlock(i, j, newType);
                     }
                 }
             }
@@ -702,14 +702,14 @@ public class BonusFifteenBoardManager : BoardManager
                     if (i > 1 && boardMatrix[i - 1, j] == boardMatrix[i, j]) {
                         left                              = true;
                     }
-                    GameObject gameObject                 = getBlockObject(i, j);
-                    if (gameObject != null) {
-                        gameObject.GetComponent<BlockManager>().makeConnection(top, right, bottom, left); 
+                    GameObject blockObject                 = getBlockObject(i, j);
+                    if (blockObject != null) {
+                        blockObject.GetComponent<BlockManager>().makeConnection(top, right, bottom, left); 
                     }
                 } else {
-                    GameObject gameObject                 = getBlockObject(i, j);
-                    if (gameObject != null) {
-                        gameObject.GetComponent<BlockManager>().removeConnection();
+                    GameObject blockObject                 = getBlockObject(i, j);
+                    if (blockObject != null) {
+                        blockObject.GetComponent<BlockManager>().removeConnection();
                     }
                 }
             }

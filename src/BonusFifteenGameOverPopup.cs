@@ -66,10 +66,10 @@ public class BonusFifteenGameOverPopup : MonoBehaviour {
 	public void shareImage()
 	{		
 		//allow custom size screenshot with initial parameters called padding and level
-		string levelText = PlayerPrefs.GetString("Game.boardTextForBonusFifteen");
+		string boardText = PlayerPrefs.GetString("Game.boardTextForBonusFifteen");
 		//call screenshot service and after screenshot completed it's return this code block
 
-		Api.instance.getShareImage(levelText,BonusFifteenManager.instance.score,texture =>
+		Api.instance.getShareImage(boardText,BonusFifteenManager.instance.score,texture =>
 		{
 			//After texture has returned from webservice convert it byte array 
 
@@ -211,25 +211,25 @@ public class BonusFifteenGameOverPopup : MonoBehaviour {
 	{				
 		// Every cell reached has the same value as the start, so comparing against the current
 		// cell keeps the group consistent.
-		int neighbour =boardMatrix[x,y];
+		int type =boardMatrix[x,y];
 		// A cell is added before recursing, so each cell is visited once. Recursion depth is
 		// bounded by the number of cells on the board.
-		if((y < Settings.rows)&& (boardMatrix[x,y+1]==neighbour)&&!checkExist(allCoordinats,x,y+1))
+		if((y < Settings.rows)&& (boardMatrix[x,y+1]==type)&&!checkExist(allCoordinats,x,y+1))
 		{
 			allCoordinats.Add(new Vector2(x,y+1));
 			checkNeighbour(ref allCoordinats,x,y+1);
 		}
-		if((y>1)&& (boardMatrix[x,y-1]==neighbour)&&!checkExist(allCoordinats,x,y-1))
+		if((y>1)&& (boardMatrix[x,y-1]==type)&&!checkExist(allCoordinats,x,y-1))
 		{
 			allCoordinats.Add(new Vector2(x,y-1));
 			checkNeighbour(ref allCoordinats,x,y-1);
 		}
-		if((x>1)&& (boardMatrix[x-1,y]==neighbour)&&!checkExist(allCoordinats,x-1,y))
+		if((x>1)&& (boardMatrix[x-1,y]==type)&&!checkExist(allCoordinats,x-1,y))
 		{
 			allCoordinats.Add(new Vector2(x-1,y));
 			checkNeighbour(ref allCoordinats,x-1,y);
 		}
-		if((x < Settings.columns)&& (boardMatrix[x+1,y]==neighbour)&&!checkExist(allCoordinats,x+1,y))
+		if((x < Settings.columns)&& (boardMatrix[x+1,y]==type)&&!checkExist(allCoordinats,x+1,y))
 		{
 			allCoordinats.Add(new Vector2(x+1,y));
 			checkNeighbour(ref allCoordinats,x+1,y);

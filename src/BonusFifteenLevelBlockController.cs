@@ -16,7 +16,7 @@ public class BonusFifteenLevelBlockController : MonoBehaviour
 	{
 		
 		// Taps that end a scroll drag do not load a level.
-		if (ScrollSnapRect.dragStatus != 0) {
+		if (ScrollSnapRect.dragStatus != DraggableArea.DragType.Idle) {
 			return;
 		}
 

@@ -52,7 +52,7 @@ public class BonusFifteenLevelBoardManager : BoardManager {
 
     private bool goal5Passed;
 
-    private int forceType4MoveCount = -1;
+    private int forceType5MoveCount = -1;
 
     /// <summary>
     /// Rebuilds the board from scratch. Old block objects are destroyed first, so new ones named
@@ -866,7 +866,7 @@ public class BonusFifteenLevelBoardManager : BoardManager {
     /// </summary>
     public bool checkGameOver()
     {
-        int counter2 = 0;
+        int playableCellCount = 0;
         for (int i = 1; i < Settings.columns + 1; i++)
         {
             for (int j = 1; j < Settings.rows + 1; j++)
@@ -879,12 +879,12 @@ public class BonusFifteenLevelBoardManager : BoardManager {
                 List<Vector2> tempConnectionMatrix = getConnectionMatrix(i, j); 
                 if (tempConnectionMatrix.Count >= Settings.minimumConnectionCount-1)
                 {
-                    counter2++;
+                    playableCellCount++;
                 }
 
             }
         }
-        if (counter2 == 0)
+        if (playableCellCount == 0)
         {
             return true;
         }
@@ -948,25 +948,25 @@ public class BonusFifteenLevelBoardManager : BoardManager {
         int count = newList.Count;
         for(int i = 0; i < count; i++)
         {
-            Vector2 temp = shuffleList[Random.Range(0,shuffleList.Count)];
-            shuffleList.Remove(temp);
+            Vector2 item = shuffleList[Random.Range(0,shuffleList.Count)];
+            shuffleList.Remove(item);
             //variables
 
-            int xx = (int)temp.x;
-            int yy = (int)temp.y;
+            int xF = (int)item.x;
+            int yF = (int)item.y;
 
-            int xx2 = (int)newList[i].x;
-            int yy2 = (int)newList[i].y;
+            int xNew = (int)newList[i].x;
+            int yNew = (int)newList[i].y;
 
 
-            GameObject tempBlockObject = getBlockObject(xx,yy);
+            GameObject tempBlockObject = getBlockObject(xF,yF);
 
             if(tempBlockObject != null)
             {
-                tempBlockObject.GetComponent<BlockManager>().type = tempBoardMatrix[xx,yy];
-                tempBlockObject.name = "block_" + xx2 + yy2;
+                tempBlockObject.GetComponent<BlockManager>().type = tempBoardMatrix[xF,yF];
+                tempBlockObject.name = "block_" + xNew + yNew;
 
-                tempBlockObject.transform.DOLocalMove(new Vector3(xx2 * blockSize,yy2 * blockSize,0),0.25f).SetEase(Ease.OutQuad);
+                tempBlockObject.transform.DOLocalMove(new Vector3(xNew * blockSize,yNew * blockSize,0),0.25f).SetEase(Ease.OutQuad);
             }
         }
 
@@ -988,7 +988,7 @@ public class BonusFifteenLevelBoardManager : BoardManager {
     /// </summary>
     public bool checkShuffle()
     {
-        int counter2 = 0;
+        int playableCellCount = 0;
         for (int i = 1; i < Settings.columns + 1; i++)
         {
             for (int j = 1; j < Settings.rows + 1; j++)
@@ -1000,12 +1000,12 @@ public class BonusFifteenLevelBoardManager : BoardManager {
                 List<Vector2> tempConnectionMatrix = getConnectionMatrix(i, j); 
                 if (tempConnectionMatrix.Count >= Settings.minimumConnectionCount-1)
                 {
-                    counter2++;
+                    playableCellCount++;
                 }
 
             }
         }
-        if (counter2 == 0)
+        if (playableCellCount == 0)
         {
             return true;
         }
@@ -1076,7 +1076,7 @@ public class BonusFifteenLevelBoardManager : BoardManager {
     /// </summary>
     public Dictionary<int, int> newBlockWeights()
     {
-        Dictionary<int, int> puan = WeightedRandomizer.weightCalculationMore(
+        Dictionary<int, int> weights = WeightedRandomizer.weightCalculationMore(
             Settings.type1PercentageBonusFifteenGame,
             Settings.type2PercentageBonusFifteenGame,
             Settings.type3PercentageBonusFifteenGame,
@@ -1091,13 +1091,13 @@ public class BonusFifteenLevelBoardManager : BoardManager {
             0
         );
 
-        return puan;
+        return weights;
 
     }
 
     /// <summary>
     /// Fills every vacant cell with a weighted random type. When moveCount equals
-    /// forceType4MoveCount, one spawn is forced to type 5 and the trigger resets to -1, which
+    /// forceType5MoveCount, one spawn is forced to type 5 and the trigger resets to -1, which
     /// disables it. Type 5 blocks are created with number 50.
     /// </summary>
     public void PutNewBlocks()
@@ -1110,10 +1110,10 @@ public class BonusFifteenLevelBoardManager : BoardManager {
                 if (boardMatrix [i, j] == 0)
                 {
                     int rand = WeightedRandomizer.From(tempWeight).TakeOne();
-                    if(moveCount == forceType4MoveCount)
+                    if(moveCount == forceType5MoveCount)
                     {
                         rand = 5;
-                        forceType4MoveCount = -1;
+                        forceType5MoveCount = -1;
                     }
                     if(rand == 5)
                     {

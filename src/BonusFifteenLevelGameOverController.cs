@@ -25,10 +25,10 @@ public class BonusFifteenLevelGameOverController : MonoBehaviour {
     /// </summary>
     public void videoYesClicked()
     {
-        GameObject go = GameObject.Find("Canvas/BonusFifteenLevelGameOverPrefab(Clone)").gameObject;
-        if (go != null)
+        GameObject gameOverPopup = GameObject.Find("Canvas/BonusFifteenLevelGameOverPrefab(Clone)").gameObject;
+        if (gameOverPopup != null)
         {
-            go.transform.FindChild("videoAds").gameObject.SetActive(false);
+            gameOverPopup.transform.FindChild("videoAds").gameObject.SetActive(false);
         }
         AdSystem.instance.ShowRewardedVideo(rewardedDisplayed, rewardedClosed);
         Settings.instance.sendAnalyticsEvent("BonusFifteenLevel", "Rewarded", "clicked", 0L);
@@ -50,10 +50,10 @@ public class BonusFifteenLevelGameOverController : MonoBehaviour {
 
     public void videoNoClicked()
     {
-        GameObject go = GameObject.Find("Canvas/BonusFifteenLevelGameOverPrefab(Clone)").gameObject;
-        if (go != null)
+        GameObject gameOverPopup = GameObject.Find("Canvas/BonusFifteenLevelGameOverPrefab(Clone)").gameObject;
+        if (gameOverPopup != null)
         {
-            go.transform.FindChild("videoAds").gameObject.SetActive(false);
+            gameOverPopup.transform.FindChild("videoAds").gameObject.SetActive(false);
         }
     }
 }

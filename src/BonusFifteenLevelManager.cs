@@ -411,16 +411,16 @@ public class BonusFifteenLevelManager : MonoBehaviour {
         // Share of the move limit left. With limit 20, 17 moves used leaves 0.15 and gives 2
         // stars; more than 20% left gives 3, and 10% or less gives 1. A level with no move limit (0)
         // keeps them all.
-        float star = BonusFifteenLevelsManager.activeLevel.moveLimit > 0 ? 1 - ((float)boardScript.moveCount / (float)BonusFifteenLevelsManager.activeLevel.moveLimit) : 1;
-        int giveStar = 0;
-        if (star <= 0.1f) {
-            giveStar = 1;
-        } else if (star <= 0.2f) {
-            giveStar = 2;
+        float rate = BonusFifteenLevelsManager.activeLevel.moveLimit > 0 ? 1 - ((float)boardScript.moveCount / (float)BonusFifteenLevelsManager.activeLevel.moveLimit) : 1;
+        int star = 0;
+        if (rate <= 0.1f) {
+            star = 1;
+        } else if (rate <= 0.2f) {
+            star = 2;
         } else {
-            giveStar = 3;
+            star = 3;
         }
-        return giveStar;
+        return star;
     }
 
     public void nextLevelClicked() {
@@ -511,15 +511,15 @@ public class BonusFifteenLevelManager : MonoBehaviour {
     /// Piecewise coin rate, rounded up. 500 gives 5, 3000 gives 14, 7000 gives 19.5 and pays 20.
     /// </summary>
     public int calculateGold() {
-        float star = 0;
+        float gold = 0;
         if (score > 5000) {
-            star = 18 + ((score - 5000f) / 1000f * 0.75f);
+            gold = 18 + ((score - 5000f) / 1000f * 0.75f);
         } else if (score > 1000) {
-            star = 10 + ((score - 1000f) / 500f * 1.0f);
+            gold = 10 + ((score - 1000f) / 500f * 1.0f);
         } else {
-            star = (float)score / 1000 * 10;
+            gold = (float)score / 1000 * 10;
         }
-        return Mathf.CeilToInt(star);
+        return Mathf.CeilToInt(gold);
     }
 
     public IEnumerator setupBoardFromString(int value, float second) {
@@ -589,7 +589,7 @@ public class BonusFifteenLevelManager : MonoBehaviour {
     }
 
     public void requestInterstitials() {
-        int range = Random.Range(5, 10);
-        StartCoroutine(AdSystem.instance.requestInterstitial(range));
+        int seconds = Random.Range(5, 10);
+        StartCoroutine(AdSystem.instance.requestInterstitial(seconds));
     }
 }

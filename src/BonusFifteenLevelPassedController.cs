@@ -33,9 +33,9 @@ public class BonusFifteenLevelPassedController : MonoBehaviour {
         AdSystem.instance.ShowRewardedVideo(() =>
         {
             // Random reward rounded to a multiple of 5, between 10 and 20.
-            int star = 5 * Mathf.RoundToInt(Random.Range(7.51f, 22.49f) / 5f);
-            Settings.instance.showGiftOnlyStarPopup(star);
-            GoldManager.increment(star);
+            int gold = 5 * Mathf.RoundToInt(Random.Range(7.51f, 22.49f) / 5f);
+            Settings.instance.showGiftOnlyStarPopup(gold);
+            GoldManager.increment(gold);
             BonusFifteenLevelManager.instance.nextLevelClicked();
         }, () =>
         {

@@ -53,12 +53,12 @@ public class BonusFifteenLevelsManager : MonoBehaviour{
 
 	    // Share of finished levels, capped at 100; with 4 of 20 done this gives 20. An empty
 	    // levels dictionary divides by zero, giving NaN or infinity.
-	    float yuzde= getFinishedLevel()*1.0f/(levels.Count)*100;
-	    if(yuzde>=100){
-	    	yuzde=100;
+	    float percent= getFinishedLevel()*1.0f/(levels.Count)*100;
+	    if(percent>=100){
+	    	percent=100;
 	    }
-		GameObject.Find("Canvas/TopGroup/levels_head").GetComponent<Text>().text = string.Format(Lang.instance.getKey("level_percentage"),yuzde.ToString("f0"));
-		GameObject.Find("Canvas/TopGroup/levelsBar/Bar/fillBackground").transform.DOScaleX(yuzde/100,0.6f);
+		GameObject.Find("Canvas/TopGroup/levels_head").GetComponent<Text>().text = string.Format(Lang.instance.getKey("level_percentage"),percent.ToString("f0"));
+		GameObject.Find("Canvas/TopGroup/levelsBar/Bar/fillBackground").transform.DOScaleX(percent/100,0.6f);
 		GameObject.Find("Canvas/CenterGroup/goldText").GetComponent<Text>().text=GoldManager.count().ToString();
 	    GameObject.Find("Canvas/CenterGroup/Mask/Scroll").GetComponent<ScrollSnapRect>().SetTotal(levels.Count);
 	    

@@ -69,8 +69,8 @@ public class BonusFifteenManager : MonoBehaviour {
 	void Update()
 	{
 		if (Input.GetKeyDown(KeyCode.Escape)) {
-			GameObject obj = GameObject.Find("SettingsPopup(Clone)");
-			if(obj == null)
+			GameObject settingsPopup = GameObject.Find("SettingsPopup(Clone)");
+			if(settingsPopup == null)
 				GameObject.Find("Canvas/CenterGroup/Buttons/PauseButton").GetComponent<PopupOpener>().OpenPopup();
 		}
 	}
@@ -375,12 +375,12 @@ public class BonusFifteenManager : MonoBehaviour {
 	{	
 		// Natural log curve. For score 1000: 26.53*6.908-114.7 ≈ 68.6, rounded to 69. A score of 0
 		// gives -Infinity, which the clamp turns into 1.
-		float money_hardcoded =(26.53f * Mathf.Log(score)) - 114.7f;
-		if(money_hardcoded > 99)
-			money_hardcoded = 99;
-		if(money_hardcoded < 1)
-			money_hardcoded = 1;
-		return Mathf.RoundToInt(money_hardcoded);
+		float percentage =(26.53f * Mathf.Log(score)) - 114.7f;
+		if(percentage > 99)
+			percentage = 99;
+		if(percentage < 1)
+			percentage = 1;
+		return Mathf.RoundToInt(percentage);
 	}
 	/// <summary>
 	/// Piecewise linear, and continuous at the joins: 500→5, 1000→10, 3000→14, 5000→18, 7000→19.5,
@@ -478,16 +478,16 @@ public class BonusFifteenManager : MonoBehaviour {
 	//increment score bestScore indicators
 	public void updateScore(int newScore)
 	{
-		int score_start =score;
-		int bestScore_start =bestScore;
+		int oldScore =score;
+		int oldBestScore =bestScore;
 		score +=newScore;
 		// Uses >= so an equal score still refreshes the best-score counter animation.
 		if(score >=bestScore)
 		{
 			bestScore=score;
 		}
-		StartCoroutine(Settings.instance.incrementText(scoreTM,score_start,score));
-		StartCoroutine(Settings.instance.incrementText(bestScoreTM,bestScore_start,bestScore));
+		StartCoroutine(Settings.instance.incrementText(scoreTM,oldScore,score));
+		StartCoroutine(Settings.instance.incrementText(bestScoreTM,oldBestScore,bestScore));
 		// Best score is persisted on every increment, not just at game over.
 		PlayerPrefs.SetInt("Game.bestScoreBonusFifteen",bestScore);
 	}

@@ -52,9 +52,9 @@ public class BonusFifteenRewardedContinuePopup : MonoBehaviour
 		// When the bar reaches zero scale, the popup is closed and the continue is cancelled, just
 		// as if the player had pressed close.
 		loadingBar.transform.DOScaleX (0f, time).SetEase (Ease.Linear).OnComplete (delegate {
-			GameObject x = GameObject.Find ("RewardedContinuePopup(Clone)");
-			if (x != null) {
-				x.GetComponent<Popup> ().Close ();
+			GameObject popup = GameObject.Find ("RewardedContinuePopup(Clone)");
+			if (popup != null) {
+				popup.GetComponent<Popup> ().Close ();
 			}
 			BonusFifteenManager.instance.ContinueCanceled ();
 		});

@@ -54,21 +54,21 @@ public class Boost : MonoBehaviour{
 	/// Thunderstorm and Magnet cut board connections while active and rebuild them when turned off,
 	/// so taps act on single blocks meanwhile.
 	/// </summary>
-	public void boostActivated(BoostType boost,bool  status){
+	public void boostActivated(BoostType type,bool  status){
 		if(Settings.gameMode == GameModes.Level){
-			if(boost==BoostType.Thunderstorm){
+			if(type==BoostType.Thunderstorm){
 				if(status){
 					LevelManager.instance.boardScript.removeConnection();
 				}else{
 					LevelManager.instance.boardScript.makeConnection();
 				}
-			}else if(boost==BoostType.Magnet){
+			}else if(type==BoostType.Magnet){
 				if(status){
 					LevelManager.instance.boardScript.removeConnection();
 				}else{
 					LevelManager.instance.boardScript.makeConnection();
 				}
-			}else if(boost==BoostType.Move){
+			}else if(type==BoostType.Move){
 				// Move is a one-shot purchase; only the activating press does anything.
 				if(!status){
 					return;
@@ -93,7 +93,7 @@ public class Boost : MonoBehaviour{
 				}
 			}
 		}else if(Settings.gameMode == GameModes.Endless){
-			if(boost==BoostType.Thunderstorm){
+			if(type==BoostType.Thunderstorm){
 				// In the endless and fifteen modes the board is told about the click before
 				// connections change, while thunderstorm mode is flagged.
 				if(EndlessManager.thunderstormMode){
@@ -106,7 +106,7 @@ public class Boost : MonoBehaviour{
 				}
 			}
 		}else if(Settings.gameMode == GameModes.BonusFifteen){
-			if(boost==BoostType.Thunderstorm){
+			if(type==BoostType.Thunderstorm){
 				if(BonusFifteenManager.thunderstormMode){
 					BonusFifteenManager.instance.boardScript.thunderstormClicked();
 				}
@@ -117,7 +117,7 @@ public class Boost : MonoBehaviour{
 				}
 			}
 		}else if(Settings.gameMode == GameModes.MakeFifteen){
-			if(boost==BoostType.Thunderstorm){
+			if(type==BoostType.Thunderstorm){
 				if(MakeFifteenManager.thunderstormMode){
 					MakeFifteenManager.instance.boardScript.thunderstormClicked();
 				}
@@ -128,19 +128,19 @@ public class Boost : MonoBehaviour{
 				}
 			}
 		}else if(Settings.gameMode == GameModes.BonusFifteenLevel){
-			if(boost==BoostType.Thunderstorm){
+			if(type==BoostType.Thunderstorm){
 				if(status){
 					BonusFifteenLevelManager.instance.boardScript.removeConnection();
 				}else{
 					BonusFifteenLevelManager.instance.boardScript.makeConnection();
 				}
-			}else if(boost==BoostType.Magnet){
+			}else if(type==BoostType.Magnet){
 				if(status){
 					BonusFifteenLevelManager.instance.boardScript.removeConnection();
 				}else{
 					BonusFifteenLevelManager.instance.boardScript.makeConnection();
 				}
-			}else if(boost==BoostType.Move){
+			}else if(type==BoostType.Move){
 				if(!status){
 					return;
 				}
@@ -159,19 +159,19 @@ public class Boost : MonoBehaviour{
 				}
 			}
 		}else if(Settings.gameMode == GameModes.MakeFifteenLevel){
-			if(boost==BoostType.Thunderstorm){
+			if(type==BoostType.Thunderstorm){
 				if(status){
 					MakeFifteenLevelManager.instance.boardScript.removeConnection();
 				}else{
 					MakeFifteenLevelManager.instance.boardScript.makeConnection();
 				}
-			}else if(boost==BoostType.Magnet){
+			}else if(type==BoostType.Magnet){
 				if(status){
 					MakeFifteenLevelManager.instance.boardScript.removeConnection();
 				}else{
 					MakeFifteenLevelManager.instance.boardScript.makeConnection();
 				}
-			}else if(boost==BoostType.Move){
+			}else if(type==BoostType.Move){
 				if(!status){
 					return;
 				}

@@ -13,14 +13,14 @@ public class BoostButton : MonoBehaviour
     public Boost boostManager;
     private int gold;
 
-    private GameObject activeBackgrounds, icon, star;
+    private GameObject activeBorder, icon, star;
 
     private void Awake()
     {
         // Awake needs the children goldText, activeBackgrounds/border, icon and star; if one is
         // missing, the lookup throws here.
         goldText = gameObject.transform.FindChild("goldText").gameObject.GetComponent<Text>();
-        activeBackgrounds = gameObject.transform.FindChild("activeBackgrounds/border").gameObject;
+        activeBorder = gameObject.transform.FindChild("activeBackgrounds/border").gameObject;
         icon = gameObject.transform.FindChild("icon").gameObject;
         star = gameObject.transform.FindChild("star").gameObject;
     }
@@ -86,9 +86,9 @@ public class BoostButton : MonoBehaviour
             // when on and A5 when off, over 0.6 seconds.
             if (Settings.gameMode == GameModes.Level || Settings.gameMode == GameModes.BonusFifteenLevel ||
                 Settings.gameMode == GameModes.MakeFifteenLevel)
-                activeBackgrounds.gameObject.GetComponent<Image>().DOColor(ThemeManager.theme.A5, .6f);
+                activeBorder.gameObject.GetComponent<Image>().DOColor(ThemeManager.theme.A5, .6f);
             else
-                activeBackgrounds.gameObject.GetComponent<Image>().DOColor(ThemeManager.theme.C1, .6f);
+                activeBorder.gameObject.GetComponent<Image>().DOColor(ThemeManager.theme.C1, .6f);
             
             Boost.activeBoost = type;
             isActive = true;
@@ -98,9 +98,9 @@ public class BoostButton : MonoBehaviour
         {
             if (Settings.gameMode == GameModes.Level || Settings.gameMode == GameModes.BonusFifteenLevel ||
                 Settings.gameMode == GameModes.MakeFifteenLevel)
-                activeBackgrounds.gameObject.GetComponent<Image>().DOColor(ThemeManager.theme.A2, .6f);
+                activeBorder.gameObject.GetComponent<Image>().DOColor(ThemeManager.theme.A2, .6f);
             else
-                activeBackgrounds.gameObject.GetComponent<Image>().DOColor(ThemeManager.theme.A5, .6f);
+                activeBorder.gameObject.GetComponent<Image>().DOColor(ThemeManager.theme.A5, .6f);
 
             // The shared activeBoost is reset to None whenever this button turns off.
             Boost.activeBoost = BoostType.None;

@@ -19,7 +19,7 @@ public class LevelBoardManager : BoardManager
 	private bool goal3Passed = false;
 	private bool goal4Passed = false;
 	private bool goal5Passed = false;
-	private Coroutine coroutine = null;
+	private Coroutine countDownCoroutine = null;
 	public int timeLeft;
 	private List<Vector2> movedIcedBlocks = new List<Vector2>();
 	
@@ -40,8 +40,8 @@ public class LevelBoardManager : BoardManager
 			LevelManager.instance.setMoveCount(timeLeft);
 			// In the last 10 seconds, each tick pulses the counter, plays a sound and tints it.
 			if (timeLeft <= 10) {
-				GameObject centerMenu =  GameObject.Find("Canvas/CenterGroup/levelBar/moveGroup/moveCount");
-				centerMenu.transform.DOPunchScale(new Vector3(0.5f, 0.5f, 0), 0.9f, 5);
+				GameObject moveCountObject =  GameObject.Find("Canvas/CenterGroup/levelBar/moveGroup/moveCount");
+				moveCountObject.transform.DOPunchScale(new Vector3(0.5f, 0.5f, 0), 0.9f, 5);
 				SoundManager.instance.PlaySound("countTime");
 				setMoveCountColor(Settings.block1Color);
 			}
@@ -66,14 +66,14 @@ public class LevelBoardManager : BoardManager
 	}
 
 	public void setMoveCountColor(Color32 color) {
-		GameObject centerMenu =  GameObject.Find("Canvas/CenterGroup/levelBar/moveGroup/moveCount");
-		centerMenu.GetComponent<Text>().DOColor(color, 0.5f);
+		GameObject moveCountObject =  GameObject.Find("Canvas/CenterGroup/levelBar/moveGroup/moveCount");
+		moveCountObject.GetComponent<Text>().DOColor(color, 0.5f);
 
 	}
 
 	public void spinMoveCount() {
-		GameObject centerMenu =  GameObject.Find("Canvas/CenterGroup/levelBar/moveGroup/moveCount");
-		centerMenu.transform.DORotate(new Vector3(0.0f, 0.0f, -360.0f), 0.6f, RotateMode.FastBeyond360);
+		GameObject moveCountObject =  GameObject.Find("Canvas/CenterGroup/levelBar/moveGroup/moveCount");
+		moveCountObject.transform.DORotate(new Vector3(0.0f, 0.0f, -360.0f), 0.6f, RotateMode.FastBeyond360);
 	}
 
 	IEnumerator BoardSetup()
@@ -135,8 +135,8 @@ public class LevelBoardManager : BoardManager
         if (LevelsManager.isTimeMod) {
             // Stops any earlier countdown, so a restarted level never runs two timers on the same
             // timeLeft.
-            if (coroutine != null) StopCoroutine(coroutine);
-			coroutine = StartCoroutine(countDown(LevelsManager.activeLevel.moveLimit));
+            if (countDownCoroutine != null) StopCoroutine(countDownCoroutine);
+			countDownCoroutine = StartCoroutine(countDown(LevelsManager.activeLevel.moveLimit));
         }
 
         setMoveCountColor(Settings.gameColor1);
@@ -345,8 +345,8 @@ public class LevelBoardManager : BoardManager
         // mode, where the limit is seconds), then no playable group. Daily mode ends the game on a
         // stuck board; other modes shuffle instead.
         if(checkLevelPassed()) {
-            if (LevelsManager.isTimeMod && coroutine != null)
-				StopCoroutine(coroutine);
+            if (LevelsManager.isTimeMod && countDownCoroutine != null)
+				StopCoroutine(countDownCoroutine);
 			LevelManager.instance.LevelSuccess();
             if (!LevelsManager.isTimeMod) {
 				Api.instance.saveLevelFail(
@@ -450,11 +450,11 @@ public class LevelBoardManager : BoardManager
 	public void shakeBoard() {
 		for (var x = 1; x < Settings.columns + 1; x++) {
 			for (var y = 1; y < Settings.rows + 1; y++) {
-				GameObject gameObject = getBlockObject(x, y);
-				if (gameObject == null) {
+				GameObject blockObject = getBlockObject(x, y);
+				if (blockObject == null) {
                     continue;
 				}
-				gameObject.transform.DOPunchRotation(new Vector3(0.0f, 0.0f, 10.0f), 0.1f, 7, 1);
+				blockObject.transform.DOPunchRotation(new Vector3(0.0f, 0.0f, 10.0f), 0.1f, 7, 1);
 			}
 		}
 	}
@@ -490,11 +490,11 @@ public class LevelBoardManager : BoardManager
 			int xNew = (int) newList[i].x;
 			int yNew = (int) newList[i].y;
 
-			GameObject gameObject = getBlockObject(xF, yF);
-			if (gameObject != null) {
-				gameObject.GetComponent<BlockManager>().type = tempBoardMatrix[xF, yF];
-				gameObject.name = "block_" + xNew + yNew;
-				gameObject.transform.DOLocalMove(new Vector3(xNew * BoardManager.blockSize, yNew * BoardManager.blockSize, 0), 0.25f).SetEase(Ease.OutQuad);
+			GameObject blockObject = getBlockObject(xF, yF);
+			if (blockObject != null) {
+				blockObject.GetComponent<BlockManager>().type = tempBoardMatrix[xF, yF];
+				blockObject.name = "block_" + xNew + yNew;
+				blockObject.transform.DOLocalMove(new Vector3(xNew * BoardManager.blockSize, yNew * BoardManager.blockSize, 0), 0.25f).SetEase(Ease.OutQuad);
 			}
 		}
 		// Moves are done by renaming objects. boardFix rebuilds both arrays from those names.
@@ -512,7 +512,7 @@ public class LevelBoardManager : BoardManager
 	/// Returns true when no cell with a normal block has a group large enough to tap.
 	/// </summary>
 	public bool checkShuffle() {
-		int displayMatrixCount = 0;
+		int playableCellCount = 0;
         for (int x = 1; x < Settings.columns + 1; ++x)  // width
         {
 			for (int y = 1; y < Settings.rows + 1; ++y) { // height
@@ -522,11 +522,11 @@ public class LevelBoardManager : BoardManager
 				}
 		        List < Vector2 > coordinats = getConnectionMatrix(x, y);
 		        if (coordinats.Count >= Settings.minimumConnectionCount - 1) {
-					displayMatrixCount ++;
+					playableCellCount ++;
 				}
 			}
 		}
-        if (displayMatrixCount == 0) {
+        if (playableCellCount == 0) {
             return true;
         } else {
             return false;
@@ -557,19 +557,19 @@ public class LevelBoardManager : BoardManager
 				int[] finalLocation = spinCoordinat90clockwise(x, y, Settings.columns);
 				int xNew = finalLocation[0];
 				int yNew = finalLocation[1];
-				GameObject gameObject = getBlockObject(xOld, yOld);
-				if (gameObject != null) {
-					gameObject.GetComponent<BlockManager>().type = tempBoardMatrix[xOld, yOld];
-					gameObject.name = "block_" + xNew + yNew;
-					gameObject.transform.DOLocalMove(new Vector3(xNew * BoardManager.blockSize, yNew * BoardManager.blockSize, 0), 0.35f).SetEase(Ease.OutQuad);
+				GameObject blockObject = getBlockObject(xOld, yOld);
+				if (blockObject != null) {
+					blockObject.GetComponent<BlockManager>().type = tempBoardMatrix[xOld, yOld];
+					blockObject.name = "block_" + xNew + yNew;
+					blockObject.transform.DOLocalMove(new Vector3(xNew * BoardManager.blockSize, yNew * BoardManager.blockSize, 0), 0.35f).SetEase(Ease.OutQuad);
 				}
 			}
 		}
 
 		// Swaps the level's row and column counts to match the rotated shape.
-		int tempInt = LevelManager.instance.currentLevel.rows;
+		int oldRows = LevelManager.instance.currentLevel.rows;
 		LevelManager.instance.currentLevel.rows = LevelManager.instance.currentLevel.columns;
-		LevelManager.instance.currentLevel.columns = tempInt;
+		LevelManager.instance.currentLevel.columns = oldRows;
 		
 		List<int[]> tempList = new List<int[]>();
 		// Empty and wall lists are rotated too, because boardFix and later setups read them. Ice
@@ -606,17 +606,17 @@ public class LevelBoardManager : BoardManager
 	public void boardFix() {
 		for (int x = 1; x < Settings.columns + 1; x++) {
 			for (int y = 1; y < Settings.rows + 1; y++) {
-				GameObject gameObject = GameObject.Find("block_" + x + y);
-				if (gameObject == null) {
+				GameObject blockObject = GameObject.Find("block_" + x + y);
+				if (blockObject == null) {
 					continue;
 				}
 
-				BlockManager blockManager = gameObject.GetComponent<BlockManager>();
+				BlockManager blockManager = blockObject.GetComponent<BlockManager>();
 				if (blockManager == null) {
 					continue;
 				}
 				boardMatrix[x, y] = blockManager.type;
-				blockObjectHolder[x, y] = gameObject;
+				blockObjectHolder[x, y] = blockObject;
 			}
 		}
 
@@ -659,15 +659,15 @@ public class LevelBoardManager : BoardManager
 			int xNew = (int) newList[i].x;
 			int yNew = (int) newList[i].y;
 
-			GameObject gameObject = getBlockObject(xF, yF);
+			GameObject blockObject = getBlockObject(xF, yF);
 			boardMatrix[xNew, yNew] = tempBoardMatrix[xF, yF];
 			blockObjectHolder[xNew, yNew] = tempBlockObjectHolder[xF, yF];
 
 			blockObjectHolder[xNew, yNew].GetComponent<BlockManager>().connectionCount = tempBlockObjectHolder[xF, yF].GetComponent<BlockManager>().connectionCount;
 			blockObjectHolder[xNew, yNew].GetComponent<BlockManager>().type = tempBlockObjectHolder[xF, yF].GetComponent<BlockManager>().type;
-			if (gameObject != null) {
-				gameObject.GetComponent<BlockManager>().type = tempBoardMatrix[xF, yF];
-				gameObject.name = "block_" + xNew + yNew;
+			if (blockObject != null) {
+				blockObject.GetComponent<BlockManager>().type = tempBoardMatrix[xF, yF];
+				blockObject.name = "block_" + xNew + yNew;
 			}
 			GameObject tempObject = blockObjectHolder[xNew, yNew];
 			if (tempObject != null) {
@@ -688,16 +688,16 @@ public class LevelBoardManager : BoardManager
 	/// </summary>
 	public List < Vector2 > checkWallBlocks(int x, int y) {
 		// UP, DOWN, RIGHT, LEFT WALL CHECK
-        List < Vector2 > bombCoordinats = new List < Vector2 > ();
+        List < Vector2 > wallCoordinats = new List < Vector2 > ();
 		if (boardMatrix[x, y + 1] == 7)
-            bombCoordinats.Add(new Vector2(x, y + 1));
+            wallCoordinats.Add(new Vector2(x, y + 1));
 		if (boardMatrix[x, y - 1] == 7)
-            bombCoordinats.Add(new Vector2(x, y - 1));
+            wallCoordinats.Add(new Vector2(x, y - 1));
 		if (boardMatrix[x + 1, y] == 7)
-            bombCoordinats.Add(new Vector2(x + 1, y));
+            wallCoordinats.Add(new Vector2(x + 1, y));
 		if (boardMatrix[x - 1, y] == 7)
-            bombCoordinats.Add(new Vector2(x - 1, y));
-        return bombCoordinats;
+            wallCoordinats.Add(new Vector2(x - 1, y));
+        return wallCoordinats;
     }
 
 	/// <summary>
@@ -789,12 +789,12 @@ public class LevelBoardManager : BoardManager
 					boardMatrix[x, y - movePower] = boardMatrix[x, y];
 					blockObjectHolder[x, y - movePower] = blockObjectHolder[x, y];
 					boardMatrix[x, y] = 0;
-					GameObject gameObject = getBlockObject(x, y);
-					if (gameObject != null) {
-						gameObject.name = "block_" + x +  (y - movePower);
+					GameObject blockObject = getBlockObject(x, y);
+					if (blockObject != null) {
+						blockObject.name = "block_" + x +  (y - movePower);
 						float xNew = x * BoardManager.blockSize;
 						oldAndNewCoordinats.Add(new int[]{x, y, x, y - movePower});
-						gameObject.transform.DOLocalMove(new Vector3 (xNew, (y - movePower) * BoardManager.blockSize, 0), 0.2f).SetEase(Ease.Linear);
+						blockObject.transform.DOLocalMove(new Vector3 (xNew, (y - movePower) * BoardManager.blockSize, 0), 0.2f).SetEase(Ease.Linear);
 						// An iced block that falls is thawed as it lands. Its matrix value drops
 						// by 10 at once, and the visual change follows after 0.2 s.
 						if (boardMatrix[x, y - movePower] == 11 || boardMatrix[x, y - movePower] == 12 || boardMatrix[x, y - movePower] == 13) {
@@ -1095,11 +1095,11 @@ return false;
         boardMatrix[x, y] = type;
         // The prefab is found by reflection as a field named "block" followed by the type, e.g.
         // block3. Each type passed in needs such a field.
-        GameObject blockObject = (GameObject) GetType().GetField("block" + type).GetValue(this);
+        GameObject prefab = (GameObject) GetType().GetField("block" + type).GetValue(this);
         float xNew = x * BoardManager.blockSize;
         float yNew = y * BoardManager.blockSize;
 		// Spawns two cells above the target and tweens down, so new blocks appear to drop in.
-		GameObject newBlock = Instantiate(blockObject, new Vector3(xNew, BoardManager.blockSize * (y + 2), 0), Quaternion.identity);
+		GameObject newBlock = Instantiate(prefab, new Vector3(xNew, BoardManager.blockSize * (y + 2), 0), Quaternion.identity);
         newBlock.name = "block_" + x + y;
         newBlock.transform.position = new Vector3(xNew, BoardManager.blockSize * (y + 2), 0);
         newBlock.transform.SetParent(boardHolder, false);

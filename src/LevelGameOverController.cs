@@ -21,10 +21,10 @@ public class LevelGameOverController : MonoBehaviour {
 	public void videoYesClicked(){
 		// The path matches the clone name Unity gives the instantiated game-over prefab, so
 		// renaming the prefab breaks this lookup.
-		GameObject videGo = GameObject.Find("Canvas/LevelGameOverPrefab(Clone)").gameObject;
-		if (videGo != null)
+		GameObject gameOverPopup = GameObject.Find("Canvas/LevelGameOverPrefab(Clone)").gameObject;
+		if (gameOverPopup != null)
 		{
-			videGo.transform.FindChild("videoAds").gameObject.SetActive(false); 	
+			gameOverPopup.transform.FindChild("videoAds").gameObject.SetActive(false); 	
 		}
 		AdSystem.instance.ShowRewardedVideo(rewardedDisplayed, rewardedClosed);
         Settings.instance.sendAnalyticsEvent("Level", "Rewarded", "clicked", 0);
@@ -49,10 +49,10 @@ public class LevelGameOverController : MonoBehaviour {
 	/// Declining the video only hides the offer; the popup itself stays open.
 	/// </summary>
 	public void videoNoClicked(){
-		GameObject videGo = GameObject.Find("Canvas/LevelGameOverPrefab(Clone)").gameObject;
-		if (videGo != null)
+		GameObject gameOverPopup = GameObject.Find("Canvas/LevelGameOverPrefab(Clone)").gameObject;
+		if (gameOverPopup != null)
 		{
-			videGo.transform.FindChild("videoAds").gameObject.SetActive(false); 	
+			gameOverPopup.transform.FindChild("videoAds").gameObject.SetActive(false); 	
 		}
     }
 }

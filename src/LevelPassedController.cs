@@ -32,9 +32,9 @@ public class LevelPassedController : MonoBehaviour {
 		AdSystem.instance.ShowRewardedVideo(delegate {
 			// The bonus is 7.51 to 22.49, divided by 5, rounded and multiplied by 5, so it is 10,
 			// 15 or 20 gold.
-			int percent = Mathf.RoundToInt(Random.Range(7.51f, 22.49f) / 5) * 5;
-			Settings.instance.showGiftOnlyStarPopup(percent);
-			GoldManager.increment(percent);
+			int bonusGold = Mathf.RoundToInt(Random.Range(7.51f, 22.49f) / 5) * 5;
+			Settings.instance.showGiftOnlyStarPopup(bonusGold);
+			GoldManager.increment(bonusGold);
 			LevelManager.instance.nextLevelClicked();
 		}, delegate {
 			LevelManager.instance.nextLevelClicked();

@@ -7,7 +7,7 @@ using System;
 
 public class MakeFifteenBoardManager : BoardManager {
 
-    private int forceType4MoveCount = -1;
+    private int forceType5MoveCount = -1;
 
     private bool goToType5 = false;
     private int bonusBlockCount = 0;
@@ -219,12 +219,12 @@ public class MakeFifteenBoardManager : BoardManager {
 
         // After FallBlocks the tapped tile may have moved. oldAndNewCoordinats maps its old cell
         // to its new one, so the matrix update lands on the right cell.
-        foreach (int[] matris in oldAndNewCoordinats)
+        foreach (int[] oldAndNewCoordinat in oldAndNewCoordinats)
         {
-            if (matris[0] == x && matris[1] == y)
+            if (oldAndNewCoordinat[0] == x && oldAndNewCoordinat[1] == y)
             {
-                x = matris[2];
-                y = matris[3];
+                x = oldAndNewCoordinat[2];
+                y = oldAndNewCoordinat[3];
                 break;
             }
         }
@@ -329,10 +329,10 @@ public class MakeFifteenBoardManager : BoardManager {
                     StartCoroutine(boostThunderstorm(x, y));
                     // Each paid use doubles the price: 15, 30, 60, 120. The new price is saved
                     // with the board.
-                    int newTornadoGold = MakeFifteenManager.instance.boost.getBoostGold(BoostType.Thunderstorm) * 2;
-                    MakeFifteenManager.instance.boost.setBoostGold(BoostType.Thunderstorm, newTornadoGold);
+                    int newThunderstormGold = MakeFifteenManager.instance.boost.getBoostGold(BoostType.Thunderstorm) * 2;
+                    MakeFifteenManager.instance.boost.setBoostGold(BoostType.Thunderstorm, newThunderstormGold);
 
-                    Settings.instance.sendAnalyticsEvent("MakeFifteen", "Boost", "Thunderstorm", newTornadoGold);
+                    Settings.instance.sendAnalyticsEvent("MakeFifteen", "Boost", "Thunderstorm", newThunderstormGold);
                 }
                     
             }
@@ -751,13 +751,13 @@ public class MakeFifteenBoardManager : BoardManager {
                 if (boardMatrix[i, j] == 0)
                 {
                     int newType = WeightedRandomizer.From(blockWeights).TakeOne();
-                    // forceType4MoveCount stays at -1, which moveCount never equals, so forcing
+                    // forceType5MoveCount stays at -1, which moveCount never equals, so forcing
                     // happens only if something sets it to a move number. It resets after firing
                     // once.
-                    if(moveCount == forceType4MoveCount)
+                    if(moveCount == forceType5MoveCount)
                     {
                         newType = 5;
-                        forceType4MoveCount = -1;
+                        forceType5MoveCount = -1;
                     }
                     // Type 5 blocks are created with number 50; all other types use the default 1.
                     if (newType == 5)

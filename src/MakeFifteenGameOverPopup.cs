@@ -94,20 +94,20 @@ public class MakeFifteenGameOverPopup : MonoBehaviour {
 			string[] blockItems = block.Split(";"[0]);
 			int x = int.Parse (blockItems[0]);
 			int y = int.Parse (blockItems[1]);
-			int yeniX = int.Parse (blockItems[2]);
+			int connectionCount = int.Parse (blockItems[2]);
 			int type = int.Parse(blockItems[3]);
 			
 			boardMatrix[x,y] = type;
-			Color32 Yeni_M_Color = ThemeManager.GetThemeColor("M",type);
+			Color32 color = ThemeManager.GetThemeColor("M",type);
 			// The child name joins x and y with no separator, for example block_34 for x=3, y=4,
 			// which only works while both are single digits.
 			GameObject item = gameObject.transform.FindChild("BoardGroup/BoardImage/block_" + x.ToString()+y.ToString()).gameObject;
-			item.GetComponent<BlockManager>().setNumber(yeniX,true);
+			item.GetComponent<BlockManager>().setNumber(connectionCount,true);
 			
-			item.transform.FindChild("upBlock").GetComponent<Image>().DOColor(Yeni_M_Color,0.3f);
-			item.transform.FindChild("downBlock").GetComponent<Image>().DOColor(Yeni_M_Color,0.3f);
-			item.transform.FindChild("leftBlock").GetComponent<Image>().DOColor(Yeni_M_Color,0.3f);
-			item.transform.FindChild("rightBlock").GetComponent<Image>().DOColor(Yeni_M_Color,0.3f);
+			item.transform.FindChild("upBlock").GetComponent<Image>().DOColor(color,0.3f);
+			item.transform.FindChild("downBlock").GetComponent<Image>().DOColor(color,0.3f);
+			item.transform.FindChild("leftBlock").GetComponent<Image>().DOColor(color,0.3f);
+			item.transform.FindChild("rightBlock").GetComponent<Image>().DOColor(color,0.3f);
 
 			item.transform.DORotate(new Vector3(0,0,360),0.6f,RotateMode.FastBeyond360);
 			

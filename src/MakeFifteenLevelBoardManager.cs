@@ -34,7 +34,7 @@ public class MakeFifteenLevelBoardManager : BoardManager
     /// PutNewBlocks forces a type-5 block when moveCount equals this value and then resets it to
     /// -1, so -1 means no forced block is pending.
     /// </summary>
-    private int forceType4MoveCount = -1;
+    private int forceType5MoveCount = -1;
 
     private IEnumerator BoardSetup()
     {
@@ -658,9 +658,9 @@ public class MakeFifteenLevelBoardManager : BoardManager
         {
             for (int y = 1; y < Settings.rows + 1; y++)
             {
-                var obj = getBlockObject(x, y);
-                if (obj == null) continue;
-                obj.transform.DOPunchRotation(new Vector3(0, 0, 10), 0.1f, 7);
+                var blockObject = getBlockObject(x, y);
+                if (blockObject == null) continue;
+                blockObject.transform.DOPunchRotation(new Vector3(0, 0, 10), 0.1f, 7);
             }
         }
     }
@@ -812,7 +812,7 @@ public class MakeFifteenLevelBoardManager : BoardManager
 
     public void PutNewBlocks()
     {
-        Dictionary<int, int> filtred = newBlockWeights();
+        Dictionary<int, int> blockWeights = newBlockWeights();
 
         for (int x = 1; x < Settings.columns + 1; x++)
         {
@@ -820,13 +820,13 @@ public class MakeFifteenLevelBoardManager : BoardManager
             {
                 if (boardMatrix[x, y] == 0)
                 {
-                    int type = WeightedRandomizer.From(filtred).TakeOne();
+                    int type = WeightedRandomizer.From(blockWeights).TakeOne();
                     // The forced type stands for a single cell only. The counter is cleared at
                     // once, so the remaining holes are random.
-                    if (moveCount == forceType4MoveCount)
+                    if (moveCount == forceType5MoveCount)
                     {
                         type = 5;
-                        forceType4MoveCount = -1;
+                        forceType5MoveCount = -1;
                     }
                     if (type == 5)
                     {
@@ -850,20 +850,20 @@ public class MakeFifteenLevelBoardManager : BoardManager
                 List<Vector2> coordinats = getConnectionMatrix(x, y);
                 if (coordinats.Count >= Settings.minimumConnectionCount - 1)
                 {
-                    bool u = false;
-                    bool s = false;
-                    bool r = false;
-                    bool l = false;
+                    bool up = false;
+                    bool right = false;
+                    bool down = false;
+                    bool left = false;
 
-                    if (y < Settings.rows && boardMatrix[x, y + 1] == boardMatrix[x, y]) u = true;
-                    if (x < Settings.columns && boardMatrix[x + 1, y] == boardMatrix[x, y]) s = true;
-                    if (y > 1 && boardMatrix[x, y - 1] == boardMatrix[x, y]) r = true;
-                    if (x > 1 && boardMatrix[x - 1, y] == boardMatrix[x, y]) l = true;
+                    if (y < Settings.rows && boardMatrix[x, y + 1] == boardMatrix[x, y]) up = true;
+                    if (x < Settings.columns && boardMatrix[x + 1, y] == boardMatrix[x, y]) right = true;
+                    if (y > 1 && boardMatrix[x, y - 1] == boardMatrix[x, y]) down = true;
+                    if (x > 1 && boardMatrix[x - 1, y] == boardMatrix[x, y]) left = true;
 
                     var blockObject = getBlockObject(x, y);
                     if (blockObject != null)
                     {
-                        blockObject.GetComponent<BlockManager>().makeConnection(u, s, r, l);
+                        blockObject.GetComponent<BlockManager>().makeConnection(up, right, down, left);
                     }
                 }
                 else
@@ -888,12 +888,12 @@ public class MakeFifteenLevelBoardManager : BoardManager
         boardMatrix[x, y] = type;
         // The prefab is found by reflection on the field name "mblock" + type, so a type with no
         // matching public field (13, for example) fails here.
-        GameObject getblock = (GameObject)GetType().GetField("mblock" + type).GetValue(this);
+        GameObject prefab = (GameObject)GetType().GetField("mblock" + type).GetValue(this);
         float xpos = x * blockSize;
         float ypos = y * blockSize;
         // The block spawns two block heights above its target cell and then tweens down into
         // place.
-        GameObject block = Instantiate(getblock, new Vector3(xpos, (blockSize * (y + 2)), 0), Quaternion.identity);
+        GameObject block = Instantiate(prefab, new Vector3(xpos, (blockSize * (y + 2)), 0), Quaternion.identity);
 
         block.name = "block_" + x + y;
         block.transform.position = new Vector3(xpos, (blockSize * (y + 2)), 0);

@@ -77,10 +77,10 @@ public class MakeFifteenLevelGameOverController : MonoBehaviour
 	{
 		// The popup is looked up by its instantiated clone name under Canvas. A rename of the
 		// prefab or canvas changes this path.
-		GameObject obj = GameObject.Find("Canvas/MakeFifteenLevelGameOverPrefab(Clone)").gameObject;
-		if (obj != null) 
+		GameObject gameOverPopup = GameObject.Find("Canvas/MakeFifteenLevelGameOverPrefab(Clone)").gameObject;
+		if (gameOverPopup != null) 
 		{
-			obj.transform.FindChild ("videoAds").gameObject.SetActive (false);
+			gameOverPopup.transform.FindChild ("videoAds").gameObject.SetActive (false);
 		}
 		AdSystem.instance.ShowRewardedVideo(rewardedDisplayed, rewardedClosed);
 		Settings.instance.sendAnalyticsEvent("MakeFifteenLevel", "Rewarded", "clicked", 0);
@@ -100,10 +100,10 @@ public class MakeFifteenLevelGameOverController : MonoBehaviour
 
 	public void videoNoClicked()
 	{
-		GameObject obj = GameObject.Find ("Canvas/MakeFifteenLevelGameOverPrefab(Clone)").gameObject;
-		if (obj != null) 
+		GameObject gameOverPopup = GameObject.Find ("Canvas/MakeFifteenLevelGameOverPrefab(Clone)").gameObject;
+		if (gameOverPopup != null) 
 		{
-			obj.transform.FindChild ("videoAds").gameObject.SetActive (false);
+			gameOverPopup.transform.FindChild ("videoAds").gameObject.SetActive (false);
 		}
 	}
 }

@@ -43,8 +43,8 @@ public class MakeFifteenLevelManager : MonoBehaviour
 	{
 		if (Input.GetKeyDown(KeyCode.Escape))
 		{
-			GameObject _game = GameObject.Find("SettingsPopup(Clone)");
-			if (_game == null)
+			GameObject settingsPopup = GameObject.Find("SettingsPopup(Clone)");
+			if (settingsPopup == null)
 			{
 				GameObject.Find("Canvas/CenterGroup/Buttons/PauseButton").GetComponent<PopupOpener>().OpenPopup(); 	
 			}
@@ -353,9 +353,9 @@ public class MakeFifteenLevelManager : MonoBehaviour
 	{
 		// Destroy takes effect at the end of the frame, so old blocks are still children while new
 		// ones are added this frame.
-		foreach (Transform oldHearts in levelBlockGrid.transform) 
+		foreach (Transform child in levelBlockGrid.transform) 
 		{
-			GameObject.Destroy (oldHearts.gameObject); 
+			GameObject.Destroy (child.gameObject); 
 		}
 	}
 
@@ -535,11 +535,11 @@ public class MakeFifteenLevelManager : MonoBehaviour
 		gameOverPrefab.transform.FindChild ("BoardGroup/score").GetComponent<Text> ().text = score.ToString ();
 		gameOverPrefab.transform.FindChild ("goldGroup/gold").GetComponent<Text> ().text = GoldManager.count().ToString ();
 
-		int px = getBetterThanPercetage (score);
+		int percentage = getBetterThanPercetage (score);
 		if (Settings.settings_betterThan == 1) {
 			gameOverPrefab.transform.FindChild ("BetterThan").gameObject.SetActive (true);
 			if (Lang.instance.getKey ("better_than") != null) {
-				gameOverPrefab.transform.FindChild ("BetterThan/Text").GetComponent<Text> ().text = string.Format (Lang.instance.getKey ("better_than"), px.ToString () + "%");
+				gameOverPrefab.transform.FindChild ("BetterThan/Text").GetComponent<Text> ().text = string.Format (Lang.instance.getKey ("better_than"), percentage.ToString () + "%");
 			}
 		} else {
 			gameOverPrefab.transform.FindChild ("BetterThan").gameObject.SetActive (false);
@@ -561,10 +561,10 @@ public class MakeFifteenLevelManager : MonoBehaviour
 	public int getBetterThanPercetage(int score){
 		// Log curve clamped to 1–99. Score 1000 gives 26.53·6.908−114.7 ≈ 69%. Score 0 gives −∞,
 		// which clamps to 1.
-		float px = 26.53f * Mathf.Log(score) - 114.7f;
-		if(px>99) px = 99;
-		if(px<1) px = 1;
-		return Mathf.RoundToInt(px);
+		float percentage = 26.53f * Mathf.Log(score) - 114.7f;
+		if(percentage>99) percentage = 99;
+		if(percentage<1) percentage = 1;
+		return Mathf.RoundToInt(percentage);
 	}
 
 	public int calculateGold()

@@ -28,8 +28,8 @@ public class MakeFifteenLevelsManager : MonoBehaviour
 	void Start ()
 	{
 		AdSystem.instance.hideBanner();
-		foreach (KeyValuePair<int, MakeFifteenLevel> i in MakeFifteenLevelsManager.levels) {
-			int key = i.Key;
+		foreach (KeyValuePair<int, MakeFifteenLevel> entry in MakeFifteenLevelsManager.levels) {
+			int key = entry.Key;
 			GameObject newLevel = UnityEngine.Object.Instantiate (levelsBlock, new Vector3 (0, 0, 0), Quaternion.identity);
 			newLevel.name = "level_" + key.ToString ();
 			newLevel.transform.SetParent (levelContent.transform, false);

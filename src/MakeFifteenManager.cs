@@ -392,12 +392,12 @@ public class MakeFifteenManager : MonoBehaviour {
 		if (newScore <= score) {
 			return;
 		}
-		int sScore = score;
-		int sBestScore = bestScore;
+		int oldScore = score;
+		int oldBestScore = bestScore;
 		score = newScore;
 		if (score >= bestScore) { bestScore = score; }
-		StartCoroutine(Settings.instance.incrementText(scoreTM,sScore,score));
-		StartCoroutine(Settings.instance.incrementText(bestScoreTM,sBestScore,bestScore));
+		StartCoroutine(Settings.instance.incrementText(scoreTM,oldScore,score));
+		StartCoroutine(Settings.instance.incrementText(bestScoreTM,oldBestScore,bestScore));
 		// The best score is saved at every increase, not only at game over.
 		PlayerPrefs.SetInt("Game.bestScoreMakeFifteen",bestScore);
 	}
