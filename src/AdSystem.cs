@@ -395,17 +395,17 @@ public class AdSystem : MonoBehaviour, IInterstitialAdListener, IRewardedVideoAd
 	}
 	int applovinInterstitialCount = 0;
 	int applovinRewardedCount = 0;
-	public void onAppLovinEventReceived(string ev) {
+	public void onAppLovinEventReceived(string eventName) {
 		if (debug) {
-			Debug.Log ("Applovin: "+ev );
+			Debug.Log ("Applovin: "+eventName );
 		}
         //close
-		if (string.Equals (ev, "HIDDENINTER")) {
+		if (string.Equals (eventName, "HIDDENINTER")) {
 			applovinInterstitialCount++;
 			Adjust.trackEvent(new AdjustEvent("ergcyb"));
 			_onInterstitialShown ();
 		}
-		if (string.Equals (ev, "HIDDENREWARDED")) {
+		if (string.Equals (eventName, "HIDDENREWARDED")) {
 			// Hiding the AppLovin rewarded ad grants the reward through _onRewardedVideoShown.
 			applovinRewardedCount++;
 			Adjust.trackEvent(new AdjustEvent("9zloa1"));

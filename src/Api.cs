@@ -416,18 +416,18 @@ public class Api : MonoBehaviour {
 	/// same object only when the result is exactly "1", and null for anything else.
 	/// </summary>
 	public void getShareImage(string data,int score, WWWCallBackTexture callBack){
-		Dictionary<string, string> p = new Dictionary<string, string>();
-		p.Add ("hash", SecurePlayerPrefs.GetString ("Game.hash"));
-		p.Add ("userID", SecurePlayerPrefs.GetString ("Game.userID"));
-		p.Add("lang",Application.systemLanguage.ToString());
-		p.Add ("version", Settings.app_version);
-		p.Add("app_name",Settings.app_name);
-		p.Add("data",data);
-		p.Add("score",score+"");
+		Dictionary<string, string> form = new Dictionary<string, string>();
+		form.Add ("hash", SecurePlayerPrefs.GetString ("Game.hash"));
+		form.Add ("userID", SecurePlayerPrefs.GetString ("Game.userID"));
+		form.Add("lang",Application.systemLanguage.ToString());
+		form.Add ("version", Settings.app_version);
+		form.Add("app_name",Settings.app_name);
+		form.Add("data",data);
+		form.Add("score",score+"");
 
 		Texture2D texture = new Texture2D(680, 280);
 
-		URLRequest.GetTexture ("api.php?i=shareImage", p,texture,new WWWCallBack((result)=>{
+		URLRequest.GetTexture ("api.php?i=shareImage", form,texture,new WWWCallBack((result)=>{
 			if(result=="1"){
 				callBack(texture);
 			}else{

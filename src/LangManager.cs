@@ -79,20 +79,20 @@ public class LangManager : MonoBehaviour
     private void addLangItem(string icon, string name, string lang)
     {
         //Creates list item
-        GameObject aItem = Instantiate(item);
-        aItem.name = "item_" + lang;
+        GameObject langItem = Instantiate(item);
+        langItem.name = "item_" + lang;
 
         //Sets the language of the change button
-        aItem.transform.FindChild("changeLangButton").GetComponent<ChangeLangController>().lang = lang;
+        langItem.transform.FindChild("changeLangButton").GetComponent<ChangeLangController>().lang = lang;
         
         //Sets name onto the item
-        aItem.transform.FindChild("name").GetComponent<Text>().text = name;
+        langItem.transform.FindChild("name").GetComponent<Text>().text = name;
 
-        StartCoroutine(setSpritePhotoFromUrl(aItem.transform.FindChild("logo").GetComponent<Image>(), icon));
+        StartCoroutine(setSpritePhotoFromUrl(langItem.transform.FindChild("logo").GetComponent<Image>(), icon));
         
         // Passing false keeps the prefab's own layout instead of preserving its world position
         // under the new parent.
-        aItem.transform.SetParent(Content.transform, false);
+        langItem.transform.SetParent(Content.transform, false);
     }
 
     public IEnumerator setSpritePhotoFromUrl(Image image, string url)

@@ -107,7 +107,7 @@ public class Settings : MonoBehaviour
 
 
 	public static DateTime nextGiftDate = DateTime.Now;
-	public static DateTime nextFocusDate = DateTime.Now;
+	public static DateTime lastFocusAdDate = DateTime.Now;
 
 	public static bool debug = false;
 
@@ -298,9 +298,9 @@ public class Settings : MonoBehaviour
 	{
 		if (!isPause)
 		{
-			// Checks are ordered from cheapest to most expensive. Each return leaves nextFocusDate
+			// Checks are ordered from cheapest to most expensive. Each return leaves lastFocusAdDate
 			// unchanged, so the window is measured from the last time a focus ad actually started.
-			if ((int)DateTime.Now.Subtract (nextFocusDate).TotalSeconds < settings_focusAdFrequencySeconds) 
+			if ((int)DateTime.Now.Subtract (lastFocusAdDate).TotalSeconds < settings_focusAdFrequencySeconds) 
 			{
 				return;
 			}
@@ -336,7 +336,7 @@ public class Settings : MonoBehaviour
 	}
 
 	public void OnFocus(){
-		nextFocusDate = DateTime.Now;
+		lastFocusAdDate = DateTime.Now;
 		LoadingPopup (true);
 		AdSystem.instance.showInterstitial ();
 	}
@@ -947,10 +947,10 @@ public class Settings : MonoBehaviour
 
 	public void RestartParticles()
 	{
-		GameObject _particle = GameObject.Find ("Canvas/Particles");
-		if (_particle != null)
+		GameObject particles = GameObject.Find ("Canvas/Particles");
+		if (particles != null)
 		{
-			foreach (Transform child in _particle.transform) 
+			foreach (Transform child in particles.transform) 
 			{
 				// Destroy is deferred, so the children are gone by the next frame. The new
 				// particles only begin after StartParticles' first 1-second wait.

@@ -26,7 +26,7 @@ public class ShopAdsTests : GameTest, IDisposable
 	{
 		AdSystem.previousAdShownTime = DateTime.Now.AddHours(-1);
 		AdSystem.previousAdShowStartTime = DateTime.Now.AddMinutes(1);
-		Settings.nextGiftDate = Settings.nextFocusDate = DateTime.Now;
+		Settings.nextGiftDate = Settings.lastFocusAdDate = DateTime.Now;
 		Purchaser.rewardedWatched = OneSignal.registered = false;
 	}
 
@@ -201,14 +201,14 @@ public class ShopAdsTests : GameTest, IDisposable
 			Ago("Game.firstSession", TimeSpan.FromDays(3));
 			PlayerPrefs.SetInt("Game.bestScoreEndless", 1001);
 			Settings.settings_focusAd = 1;
-			Settings.nextFocusDate = DateTime.Now.AddSeconds(-Settings.settings_focusAdFrequencySeconds);
+			Settings.lastFocusAdDate = DateTime.Now.AddSeconds(-Settings.settings_focusAdFrequencySeconds);
 			AdSystem.previousAdShownTime = AdSystem.previousAdShowStartTime = DateTime.Now.AddSeconds(-Settings.settings_adFrequencySeconds);
 		};
 		var blockers = new Action[] {
 			() => PlayerPrefs.SetInt("Game.bestScoreEndless", 1000),
 			() => Ago("Game.firstSession", TimeSpan.FromDays(1)),
 			() => Settings.settings_focusAd = 0,
-			() => Settings.nextFocusDate = DateTime.Now.AddSeconds(5 - Settings.settings_focusAdFrequencySeconds),
+			() => Settings.lastFocusAdDate = DateTime.Now.AddSeconds(5 - Settings.settings_focusAdFrequencySeconds),
 			() => AdSystem.previousAdShownTime = DateTime.Now.AddSeconds(5 - Settings.settings_adFrequencySeconds),
 			() => AdSystem.previousAdShowStartTime = DateTime.Now.AddSeconds(5 - Settings.settings_adFrequencySeconds),
 			() => { },
