@@ -3,7 +3,6 @@ using System.Collections;
 using com.adjust.sdk;
 using AppodealAds.Unity.Api;
 using AppodealAds.Unity.Common;
-using AppodealUnityPlugins;
 using System;
 using UnityEngine.Analytics;
 

@@ -2,8 +2,6 @@
 using System.Collections.Generic;
 using AppodealAds.Unity.Common;
 
-namespace AppodealUnityPlugins { internal static class PluginsNamespace { } }
-
 namespace AppodealAds.Unity.Common
 {
 	public interface IInterstitialAdListener
