@@ -159,8 +159,8 @@ public class BonusFifteenLevelManager : MonoBehaviour {
     /// level moves to (-630, -450). Sizes outside 5 to 8 keep the default 1.13 and (-630, -610).
     /// </summary>
     public void prepareLevelBoard() {
-        float x = 1.13f;
-        float y = 1.13f;
+        float scale_x = 1.13f;
+        float scale_y = 1.13f;
         float xDist = -630f;
         float yDist = -610f;
 
@@ -169,23 +169,23 @@ public class BonusFifteenLevelManager : MonoBehaviour {
         Settings.rows = currentLevel.rows;
 
         if (biggerEdge == 5) {
-            x = 1.35f;
-            y = 1.35f;
+            scale_x = 1.35f;
+            scale_y = 1.35f;
         }
 
         if (biggerEdge == 6) {
-            x = 1.13f;
-            y = 1.13f;
+            scale_x = 1.13f;
+            scale_y = 1.13f;
         }
 
         if (biggerEdge == 7) {
-            x = 1f;
-            y = 1f;
+            scale_x = 1f;
+            scale_y = 1f;
         }
 
         if (biggerEdge == 8) {
-            x = 0.87f;
-            y = 0.87f;
+            scale_x = 0.87f;
+            scale_y = 0.87f;
         }
 
 
@@ -255,7 +255,7 @@ public class BonusFifteenLevelManager : MonoBehaviour {
         }
 
         // Short 0.1 s tweens, so the board settles almost at once but not in the same frame.
-        GameObject.Find("Canvas/CenterGroup/Board").transform.DOScale(new Vector3(x, y, 1f), 0.1f);
+        GameObject.Find("Canvas/CenterGroup/Board").transform.DOScale(new Vector3(scale_x, scale_y, 1f), 0.1f);
         GameObject.Find("Canvas/CenterGroup/Board").transform.DOLocalMove(new Vector3(xDist, yDist, 0), 0.1f);
     }
 

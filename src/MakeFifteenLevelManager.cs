@@ -190,8 +190,8 @@ public class MakeFifteenLevelManager : MonoBehaviour
 
 	public void prepareLevelBoard ()
 	{
-		float x = 1.13f;
-		float y = 1.13f;
+		float scale_x = 1.13f;
+		float scale_y = 1.13f;
 		float positionX = -630;
 		float positionY = -610;
 
@@ -202,13 +202,13 @@ public class MakeFifteenLevelManager : MonoBehaviour
 		Settings.rows = currentLevel.rows;
 
 		if (greater == 5)
-			x = y = 1.35f;
+			scale_x = scale_y = 1.35f;
 		if (greater == 6)
-			x = y = 1.13f;
+			scale_x = scale_y = 1.13f;
 		if (greater == 7)
-			x = y = 1.0f;
+			scale_x = scale_y = 1.0f;
 		if (greater == 8)
-			x = y = 0.87f;
+			scale_x = scale_y = 0.87f;
 
 		// Each rows×columns pair has a hand-tuned offset to centre the scaled board. Pairs not
 		// listed keep the defaults set above.
@@ -278,7 +278,7 @@ public class MakeFifteenLevelManager : MonoBehaviour
 			positionY = -610;
 		}
 
-		GameObject.Find("Canvas/CenterGroup/Board").transform.DOScale (new Vector3 (x, y, 1), 0.1f);
+		GameObject.Find("Canvas/CenterGroup/Board").transform.DOScale (new Vector3 (scale_x, scale_y, 1), 0.1f);
 		GameObject.Find ("Canvas/CenterGroup/Board").transform.DOLocalMove (new Vector3 (positionX, positionY, 0), 0.1f);
 	}
 
