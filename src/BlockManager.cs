@@ -428,9 +428,10 @@ public class BlockManager : MonoBehaviour
 
     public void unblinkColor()
     {
-        rightBlock.GetComponent<Image>().color = ThemeManager.GetThemeColor("B", type);
-        leftBlock.GetComponent<Image>().color = ThemeManager.GetThemeColor("B", type);
-        upBlock.GetComponent<Image>().color = ThemeManager.GetThemeColor("B", type);
-        downBlock.GetComponent<Image>().color = ThemeManager.GetThemeColor("B", type);
+        Color32 typeColor = ThemeManager.GetThemeColor("B", type);
+        rightBlock.GetComponent<Image>().color = typeColor;
+        leftBlock.GetComponent<Image>().color = typeColor;
+        upBlock.GetComponent<Image>().color = typeColor;
+        downBlock.GetComponent<Image>().color = typeColor;
     }
 }

@@ -54,7 +54,8 @@ public class BonusFifteenRewardedVideoPopup : MonoBehaviour
 		// Stops the count-up from Start if it still runs, and counts up from the offered gold to
 		// twice its value.
 		StopAllCoroutines ();
-		StartCoroutine (Settings.instance.incrementText (goldText, BonusFifteenManager.instance.calculateGold (), BonusFifteenManager.instance.calculateGold () * 2, 1));
+		int offered = BonusFifteenManager.instance.calculateGold ();
+		StartCoroutine (Settings.instance.incrementText (goldText, offered, offered * 2, 1));
 	}
 
 	public void rewardedClosed() {

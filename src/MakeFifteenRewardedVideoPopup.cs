@@ -49,7 +49,8 @@ public class MakeFifteenRewardedVideoPopup : MonoBehaviour
 		// Stops the count-up from Start if it still runs, and counts up from the offered gold to
 		// twice its value.
 		StopAllCoroutines ();
-		StartCoroutine(Settings.instance.incrementText(goldText, MakeFifteenManager.instance.calculateGold(), MakeFifteenManager.instance.calculateGold()*2, 1));
+		int offered = MakeFifteenManager.instance.calculateGold();
+		StartCoroutine(Settings.instance.incrementText(goldText, offered, offered * 2, 1));
 	}
 
 	public void rewardedClosed() {

@@ -52,7 +52,8 @@ public class rewardedVideoPopup : MonoBehaviour {
 		// Stops the count-up from Start if it still runs, and doubles the offered gold. For example,
 		// 40 counts up to 80 over one second.
 		StopAllCoroutines ();
-		StartCoroutine (Settings.instance.incrementText (goldText, EndlessManager.instance.calculateGold(),EndlessManager.instance.calculateGold() * 2, 1));
+		int offered = EndlessManager.instance.calculateGold();
+		StartCoroutine (Settings.instance.incrementText (goldText, offered, offered * 2, 1));
 	}
 
 	public void rewardedClosed () {
