@@ -163,11 +163,7 @@ public class BonusFifteenTests : GameTest
 		// The 1s make a 2 beside a 2 and a 1, with a 2 and a 1 apart: no group, so the low blocks are
 		// shuffled until the three 2s meet, and the board takes taps again only then (at 25 frames a second).
 		Run("tap 1 1");
-		for (int i = 0; i < 500 && Settings.isGameBusy; i++) Engine.Frame(0.04f);
-		Assert.False(board.checkGameOver());
-		string shuffled = Cells(board);
-		Engine.Run(2, 0.04f);
-		Assert.Equal(shuffled, Cells(board));
+		AssertTheShuffleHoldsTheBoardUntilPlayable(board, board.checkGameOver, 500);
 	}
 
 	[Fact]

@@ -274,11 +274,7 @@ public class MakeFifteenTests : GameTest
 		// The 1s make a 2 and no two like blocks touch: the low blocks are shuffled until the two 2s
 		// meet, and the board takes taps again only then (at 25 frames a second).
 		Run("tap 1 1");
-		for (int i = 0; i < 2000 && Settings.isGameBusy; i++) Engine.Frame(0.04f);
-		Assert.False(board.checkGameOver());
-		string shuffled = Cells(board);
-		Engine.Run(2, 0.04f);
-		Assert.Equal(shuffled, Cells(board));
+		AssertTheShuffleHoldsTheBoardUntilPlayable(board, board.checkGameOver, 2000);
 	}
 
 	[Fact]

@@ -105,6 +105,17 @@ public abstract class GameTest
 		return s;
 	}
 
+	// After a move that left no group: runs frames at 25 a second, at most maxFrames, until the board takes taps
+	// again; it must then be playable, and no shuffle may still move it.
+	protected static void AssertTheShuffleHoldsTheBoardUntilPlayable(BoardManager board, Func<bool> gameOver, int maxFrames)
+	{
+		for (int i = 0; i < maxFrames && Settings.isGameBusy; i++) Engine.Frame(0.04f);
+		Assert.False(gameOver());
+		string shuffled = Cells(board);
+		Engine.Run(2, 0.04f);
+		Assert.Equal(shuffled, Cells(board));
+	}
+
 	// A size x size board of 1s and 2s where no two like blocks touch: no group, whatever the minimum.
 	protected static int[,] Checkerboard(int size)
 	{
